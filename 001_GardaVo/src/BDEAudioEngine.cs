@@ -135,8 +135,8 @@ namespace GardaVo
 
         public void PlayCue(string CueName)
         {
-            Cue cue;
-            PlayCue(CueName, out cue);
+            Cue cue = null;
+            PlayCue(CueName, ref cue);
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace GardaVo
         /// Si mute, no lo reproduce
         /// </summary>
         /// <param name="CueName"></param>
-        public void PlayCue(string CueName, out Cue cue)
+        public void PlayCue(string CueName, ref Cue cue)
         {
             if (!ReadyToPlay)
             {
@@ -175,8 +175,8 @@ namespace GardaVo
 
         public void Play3DCue(AudioEmitter emitter, string CueName)
         {
-            Cue cue;
-            Play3DCue(emitter, CueName, out cue);
+            Cue cue = null;
+            Play3DCue(emitter, CueName, ref cue);
         }
 
         /// <summary>
@@ -184,7 +184,7 @@ namespace GardaVo
         /// </summary>
         /// <param name="emitter"></param>
         /// <param name="CueName"></param>
-        public void Play3DCue(AudioEmitter emitter, string CueName, out Cue cue)
+        public void Play3DCue(AudioEmitter emitter, string CueName, ref Cue cue)
         {
             if (!ReadyToPlay)
             {

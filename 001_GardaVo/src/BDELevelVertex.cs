@@ -12,12 +12,18 @@ namespace GardaVo
         {
             get 
             {
-                return (objectThis.Position);
+                return objectThis != null ? objectThis.Position : location;
             }
         }
 
         public BDELevelObject objectThis;
         public BDELevelObject objectLink;
+        private Vector3 location;
+
+        public BDELevelVertex(Vector3 location)
+        {
+            this.location = location;
+        }
 
         public BDELevelVertex(BDELevelObject objectThis, BDELevelObject objectLink)
         {

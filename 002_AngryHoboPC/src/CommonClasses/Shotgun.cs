@@ -35,7 +35,7 @@ namespace AngryHoboPC.CommonClasses
 
         public override void LoadContent()
         {
-            player.Level.AddParticle(smoke);
+            c.Level.AddParticle(smoke);
             base.LoadContent();
         }
 

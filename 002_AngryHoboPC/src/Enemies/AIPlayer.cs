@@ -426,7 +426,7 @@ namespace AngryHoboPC.Enemies
                         BoundingFrustum frustum = GalnoTroGame.ActiveCamera.Frustum;
                         BoundingSphere sphere = this.BoundingSphere;
                         if (distanceFromPlayer < 800)
-                            if (colHelper.GetIntersectionNew(ref frustum, ref sphere, ref colData))
+                            if (colHelper.GetIntersectionNew(ref frustum, ref sphere, out colData))
                             {
                                 FoundPlayer = true;
 
@@ -585,21 +585,19 @@ namespace AngryHoboPC.Enemies
 
         private void InflictDamage(AngryHoboPC.CommonClasses.Weapon weap, GameTime gameTime)
         {
-            switch ((AngryHoboPC.Items)weap.ItemId)
+            switch ((AngryHoboPC.CommonClasses.Items)weap.ItemId)
             {
-                case AngryHoboPC.Items.Shotgun:
+                case AngryHoboPC.CommonClasses.Items.Shotgun:
                     DecrementLife(75);
                     break;
-                case AngryHoboPC.Items.Flamethrower:
+                case AngryHoboPC.CommonClasses.Items.Flamethrower:
                     DecrementLife(100);
                     break;
-                case AngryHoboPC.Items.Pistol:
+                case AngryHoboPC.CommonClasses.Items.Pistol:
                     DecrementLife(20);
                     break;
-                case AngryHoboPC.Items.Tommygun:
+                case AngryHoboPC.CommonClasses.Items.MachineGun:
                     DecrementLife(50);
-                    break;
-                case AngryHoboPC.Items.Fist:
                     break;
             }
             blood.Fire(gameTime);

@@ -312,14 +312,14 @@ namespace AngryHoboPC.Levels
                         playerOne.PlayerInventory.GrantPlayerAbility(Abilities.Stank);
                         break;
                     case 6:
-                        GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(true, (int)AngryHoboPC.CommonClasses.Items.BulletCatcher), null);
-                        playerOne.PlayerInventory.AddWeaponToInventory((int)AngryHoboPC.CommonClasses.Items.BulletCatcher);
+                        GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(true, (int)AngryHoboPC.CommonClasses.Items.MachineGun), null);
+                        playerOne.PlayerInventory.AddWeaponToInventory((int)AngryHoboPC.CommonClasses.Items.MachineGun);
                         break;
                     default:
                         break;
                 }
                 playerOne.Yaw = playerOne.InitialYaw;
-                playerOne.CurrentState = Player.PlayerState.Standing;
+                playerOne.CurrentState = AngryHoboPC.PlayerClasses.Player.PlayerState.Standing;
                 playerOne.PlayerInventory.hoboBreath.Used = false;
                 playerOne.PlayerInventory.hoboGas.Used = false;
                 playerOne.PlayerInventory.hoboStank.Used = false;

@@ -227,13 +227,13 @@ namespace AngryHoboPC.PlayerClasses
             // Any weapon id not listed, including the flamethrower, shows the flamethrower icon.
             switch (player.PlayerInventory.EquippedWeapon.ItemId)
             {
-                case (int)CommonClasses.Weapons.Shotgun:
+                case (int)CommonClasses.Items.Shotgun:
                 weaponTexture = ShotgunIcon;
                 break;
-                case (int)CommonClasses.Weapons.Pistol:
+                case (int)CommonClasses.Items.Pistol:
                 weaponTexture = PistolIcon;
                 break;
-                case (int)CommonClasses.Weapons.Machingun:
+                case (int)CommonClasses.Items.MachineGun:
                 weaponTexture = MachingunIcon;
                 break;
                 default:
@@ -253,11 +253,11 @@ namespace AngryHoboPC.PlayerClasses
                 Rectangle bulletRegion = new Rectangle(bulletRenderX - (int)((float)Bullet.Width * 0.25f) * i, bulletRenderY, (int)((float)Bullet.Width * 0.5f), (int)((float)Bullet.Height * 0.5f));
                 switch (player.PlayerInventory.EquippedWeapon.ItemId)
                 {
-                    case (int)CommonClasses.Weapons.Shotgun:
+                    case (int)CommonClasses.Items.Shotgun:
                         spriteBatch.Draw(ShotgunShell, bulletRegion, Color.White);
                         break;
-                    case (int)CommonClasses.Weapons.Machingun:
-                    case (int)CommonClasses.Weapons.Pistol:
+                    case (int)CommonClasses.Items.MachineGun:
+                    case (int)CommonClasses.Items.Pistol:
                         spriteBatch.Draw(Bullet, bulletRegion, Color.White);
                         break;
                     default:

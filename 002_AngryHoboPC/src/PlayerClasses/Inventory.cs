@@ -228,8 +228,8 @@ namespace AngryHoboPC.PlayerClasses
                     InventoryItem gun = new InventoryItem((int)Items.MachineGun, InventoryItemType.Weapon, machinegun);
                     AddInventoryWeaponToInventory(gun);
                     break;
-                case (int)Items.FlameThrower:
-                    InventoryItem flame = new InventoryItem((int)Items.FlameThrower, InventoryItemType.Weapon, flamethrower);
+                case (int)Items.Flamethrower:
+                    InventoryItem flame = new InventoryItem((int)Items.Flamethrower, InventoryItemType.Weapon, flamethrower);
                     AddInventoryWeaponToInventory(flame);
                     break;
             }
@@ -411,10 +411,10 @@ namespace AngryHoboPC.PlayerClasses
         {
             Dictionary<int, Ability> currentAbilities = GetAbilities();
 
-            // Searching starts at the next ID and wraps to 0 after Stank, stopping if it comes
-            // back to the current ID.
+            // Searching starts at the next ID and wraps to 0 after Breath, the last value,
+            // stopping if it comes back to the current ID.
             int currentIndex = (int)CurrentlyEquippedAbility.AbilityID + 1;
-            int maxIndex = (int)Abilities.Stank;
+            int maxIndex = (int)Abilities.Breath;
 
             // With one ability or none there is nothing to switch to.
             if (currentAbilities.Count <= 1)
@@ -439,7 +439,7 @@ namespace AngryHoboPC.PlayerClasses
                 }
             }
 
-            // The range check keeps the indexer from being called with an ID outside 0..Stank.
+            // The range check keeps the indexer from being called with an ID outside 0..Breath.
             if (currentIndex >= 0 && currentIndex <= maxIndex)
                 SetAbility(currentAbilities[currentIndex]);
         }
@@ -583,7 +583,7 @@ namespace AngryHoboPC.PlayerClasses
                 player.AmmoCount = "x " + EquippedWeapon.Ammo;
             }
 
-            if (EquippedWeapon.ItemId == (int)Items.FlameThrower)
+            if (EquippedWeapon.ItemId == (int)Items.Flamethrower)
             {
                 player.flameBackpack.Activate();
             }

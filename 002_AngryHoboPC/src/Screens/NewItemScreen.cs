@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using GardaVo;
+using AngryHoboPC.CommonClasses;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace AngryHoboPC.Screens
@@ -65,7 +66,7 @@ namespace AngryHoboPC.Screens
                     case (int)Items.Pistol:
                         ItemTexture = GalnoTroGame.ContentManager.Load<Texture2D>("PistolIcon");
                         break;
-                    case (int)Items.Tommygun:
+                    case (int)Items.MachineGun:
                         ItemTexture = GalnoTroGame.ContentManager.Load<Texture2D>("TommyGunIcon");
                         break;
                     case (int)Items.Flamethrower:
@@ -80,13 +81,13 @@ namespace AngryHoboPC.Screens
             {
                 switch (ID)
                 {
-                    case (int)AngryHoboPC.CommonClasses.AbilityId.BadBreath:
+                    case (int)AngryHoboPC.CommonClasses.Abilities.Breath:
                         ItemTexture = GalnoTroGame.ContentManager.Load<Texture2D>("BreathIcon");
                         break;
-                    case (int)AngryHoboPC.CommonClasses.AbilityId.HoboGas:
+                    case (int)AngryHoboPC.CommonClasses.Abilities.Gas:
                         ItemTexture = GalnoTroGame.ContentManager.Load<Texture2D>("GasIcon");
                         break;
-                    case (int)AngryHoboPC.CommonClasses.AbilityId.HoboStank:
+                    case (int)AngryHoboPC.CommonClasses.Abilities.Stank:
                         ItemTexture = GalnoTroGame.ContentManager.Load<Texture2D>("StankIcon");
                         break;
                     default:

@@ -1,0 +1,18 @@
+#region Using Statements
+using Microsoft.Xna.Framework;
+#endregion
+
+namespace GardaVo
+{
+    /// <summary>
+    /// An omni light: SKELETON, to be completed.
+    /// </summary>
+    public class BDEPointLight : BDELight
+    {
+        public Color LightColor = Color.White;
+        public float LightRadius;
+        public float LightIntensity = 1;
+
+        public BoundingSphere CullingSphere { get { return new BoundingSphere(LightPosition, LightRadius); } }
+    }
+}

@@ -1,0 +1,2 @@
+// Placeholder: the ModelWriter stand-in is written in its own change.
+static class Program { static int Main(string[] args) { return 0; } }
