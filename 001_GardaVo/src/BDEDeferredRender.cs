@@ -958,8 +958,10 @@ namespace GardaVo
             BloomSaturation.SetValue(BloomSettings.BloomSaturation);
             BaseSaturation.SetValue(BloomSettings.BaseSaturation);
 
-            // Combine the scene by passing in texture 1
+            // Combine the scene by passing in texture 1; MonoGame binds each sampler from its
+            // effect parameter when the pass is applied, so the parameter carries it too.
             device.Textures[1] = startTarget;
+            bloomCombineEffect.Parameters["BaseTexture"].SetValue(startTarget);
 
             Viewport viewport = device.Viewport;
             // This draws at viewport size into endTarget, stretching the half-size blur back over
