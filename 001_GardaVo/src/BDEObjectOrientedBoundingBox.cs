@@ -1,5 +1,4 @@
 #region Using Statements
-using System;
 using Microsoft.Xna.Framework;
 #endregion
 
@@ -7,7 +6,6 @@ namespace GardaVo
 {
     /// <summary>
     /// An oriented box: its centre, half extent along each local axis and orientation.
-    /// SKELETON, to be completed.
     /// </summary>
     public struct BDEObjectOrientedBoundingBox
     {
@@ -22,7 +20,18 @@ namespace GardaVo
             Orientation = orientation;
         }
 
-        public Vector3[] GetCorners(Vector3[] corners) { throw new NotImplementedException(); }
+        /// <summary>
+        /// Fills the eight-element array with the world corners and returns it.
+        /// </summary>
+        public Vector3[] GetCorners(Vector3[] corners)
+        {
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 sign = new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1);
+                corners[i] = Center + Vector3.Transform(sign * HalfExtent, Orientation);
+            }
+            return corners;
+        }
 
         public static BDEObjectOrientedBoundingBox CreateFromBoundingBox(BoundingBox box)
         {
