@@ -432,19 +432,9 @@ namespace GardaVo
 
             if (!GalnoTroGame.SuppressThreading)
             {
-                // After 3 s all three workers are aborted and restarted on the same info objects.
-                // The frame continues with whatever pose the players hold.
-                if (!WaitHandle.WaitAll(updateComplete, 3000))
-                {
-                    for (int i = 0; i < 3; i++)
-                    {
-                        collThread[i].Abort();
-                        collThread[i] = new Thread(SwitchAnimations);
-                        collThread[i].Name = "Animation Update Thread " + i.ToString();
-                        collThread[i].IsBackground = true;
-                        collThread[i].Start(animationSwitchInfoList[i]);
-                    }
-                }
+                // After 3 s the frame continues with whatever pose the players hold. Threads cannot
+                // be aborted on .NET, so a slow worker finishes its run later.
+                WaitHandle.WaitAll(updateComplete, 3000);
             }
             else
             {
@@ -586,14 +576,18 @@ namespace GardaVo
         }
         public override void UnloadContent()
         {
-            // Live is cleared before the aborts so that loops reaching their check exit.
+            // Live is cleared, then each worker is woken for a last run and joined, so its loop
+            // exits before the fields it reads are nulled.
             Live = false;
             if (collThread != null)
             {
                 for (int i = 0; i < 3; i++)
                 {
                     if (collThread[i] != null)
-                        collThread[i].Abort();
+                    {
+                        startUpdate[i].Set();
+                        collThread[i].Join();
+                    }
                 }
             }
 

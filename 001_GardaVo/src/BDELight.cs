@@ -7,7 +7,8 @@ using Microsoft.Xna.Framework.Graphics;
 namespace GardaVo
 {
     /// <summary>
-    /// Base of every light: SKELETON, to be completed.
+    /// Base of every light: alive, visible and dirty flags, direction and position, and an optional
+    /// square shadow map of ShadowMapSize with its light view-projection.
     /// </summary>
     public class BDELight
     {
@@ -30,11 +31,42 @@ namespace GardaVo
 
         public virtual Vector3 LightPosition { get; set; }
         public RenderTarget2D ShadowMap { get { return shadowMap; } }
-        public bool DrawShadows { get { throw new NotImplementedException(); } }
-        public Matrix LightRotation { get { throw new NotImplementedException(); } }
+
+        /// <summary>
+        /// Only lights with a shadow map cast shadows, so point lights never do.
+        /// </summary>
+        public bool DrawShadows { get { return ShadowOn && shadowMap != null && !(this is BDEPointLight); } }
+
+        /// <summary>
+        /// Turns world space into the light's space, looking along LightDirection. Straight up or
+        /// down is nudged off the up vector.
+        /// </summary>
+        public Matrix LightRotation
+        {
+            get
+            {
+                Vector3 direction = LightDirection;
+                if (direction.X == 0 && direction.Z == 0)
+                    direction.X = 0.001f;
+                return Matrix.CreateLookAt(Vector3.Zero, direction, Vector3.Up);
+            }
+        }
 
         public virtual void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen) { }
-        public virtual void LoadContent() { throw new NotImplementedException(); }
-        public virtual void UnloadContent() { throw new NotImplementedException(); }
+
+        public virtual void LoadContent()
+        {
+            if (ShadowMapSize > 0 && shadowMap == null)
+                shadowMap = new RenderTarget2D(GalnoTroGame.GraphicsDeviceService.GraphicsDevice, ShadowMapSize, ShadowMapSize,
+                    false, SurfaceFormat.Single, DepthFormat.Depth24);
+            ShadowMapDrawn = false;
+        }
+
+        public virtual void UnloadContent()
+        {
+            if (shadowMap != null)
+                shadowMap.Dispose();
+            shadowMap = null;
+        }
     }
 }

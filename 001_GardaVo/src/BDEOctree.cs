@@ -442,20 +442,9 @@ namespace GardaVo
                     
                 }
   
-                // On a 3 second timeout, all workers are aborted and restarted. Results gathered
-                // so far are still merged below, so they may be partial.
-                if (!WaitHandle.WaitAll(this.testsComplete, 3000))
-                    {
-                        for (int i = 0; i < SplitVal; i++)
-                        {
-                            collThread[i].Abort();
-                            collThread[i] = new Thread(CheckForCollisionsThreaded);
-                            
-                            collThread[i].Name = "Collision Thread " + i;
-                            collThread[i].IsBackground = true;
-                            collThread[i].Start(sets[i]);
-                        }
-                    }
+                // After 3 seconds the results gathered so far are merged below, so they may be
+                // partial. Threads cannot be aborted on .NET, so a slow worker finishes later.
+                WaitHandle.WaitAll(this.testsComplete, 3000);
                 
                 // Results come out in worker order, which matches the order of the culled list.
                 for (int i = 0; i < SplitVal; i++)
@@ -747,13 +736,17 @@ namespace GardaVo
 
         public void UnloadContent()
         {
-            // Stops the loops before aborting. The arrays nulled below make later queries
-            // unusable.
+            // Stops the loops: each started worker is woken for a last run and joined before the
+            // arrays it reads are nulled. The nulled arrays make later queries unusable.
             Live = false;
 
             for (int i = 0; i < SplitVal; i++)
             {
-                collThread[i].Abort();
+                if (collThread[i].IsAlive)
+                {
+                    startTests[i].Set();
+                    collThread[i].Join();
+                }
             }
             debugDraw = null;
             collisionHelpers = null;

@@ -108,10 +108,10 @@ namespace GardaVo
                 ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o, o + XOffset + YOffset +  ZOffset)));
                 ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + ZOffset , e - YOffset - XOffset)));
                 ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + XOffset , e - YOffset - ZOffset)));
-                ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + YOffset +  ZOffset, e - YOffset)));
+                ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + XOffset + ZOffset, e - YOffset)));
                 ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + YOffset , e - XOffset - ZOffset)));
                 ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + YOffset + ZOffset, e - XOffset)));
-                ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + YOffset + ZOffset, e - ZOffset)));
+                ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + XOffset + YOffset, e - ZOffset)));
                 ChildLeaves.Add(new BDEOctreeLeaf(new BoundingBox(o + XOffset + YOffset + ZOffset, e)));
             }
             else // Quadtree

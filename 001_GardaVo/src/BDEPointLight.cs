@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 namespace GardaVo
 {
     /// <summary>
-    /// An omni light: SKELETON, to be completed.
+    /// An omni light of a radius, colour and intensity; it casts no shadow.
     /// </summary>
     public class BDEPointLight : BDELight
     {

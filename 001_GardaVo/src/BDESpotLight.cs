@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 namespace GardaVo
 {
     /// <summary>
-    /// A cone light: SKELETON, to be completed.
+    /// A cone light; the cone angles are in degrees. It may cast a shadow through its shadow map.
     /// </summary>
     public class BDESpotLight : BDELight
     {
