@@ -28,6 +28,13 @@ namespace Tests
                 Game.RunOneFrame();
         }
 
+        /// <summary>Removes every screen, so a test starts from an empty stack.</summary>
+        public void ClearScreens()
+        {
+            foreach (BDEGameScreen screen in GalnoTroGame.ScreenManager.GetScreens())
+                GalnoTroGame.ScreenManager.RemoveScreen(screen);
+        }
+
         public void Dispose()
         {
             Game.Dispose();

@@ -6,7 +6,8 @@ using Microsoft.Xna.Framework;
 namespace GardaVo
 {
     /// <summary>
-    /// View, projection and frustum of the active camera. SKELETON, to be completed.
+    /// View, projection and frustum of the active camera. Setting View or Projection recomputes
+    /// ViewProjection and Frustum, so subclasses need only assign the view.
     /// </summary>
     public class BDECamera : BDELevelObject
     {
@@ -15,8 +16,18 @@ namespace GardaVo
         public float FieldOfView = MathHelper.PiOver4;
 
         private Matrix orientation = Matrix.Identity;
+        private Matrix view = Matrix.Identity;
+        private Matrix projection;
+        private readonly BoundingFrustum frustum = new BoundingFrustum(Matrix.Identity);
 
-        public BDECamera() { }
+        /// <summary>
+        /// Uses the game's aspect ratio; before it is known (0) the frustum is NaN until a real
+        /// projection is set.
+        /// </summary>
+        public BDECamera()
+        {
+            SetCamerasProjectionMatrix(GalnoTroGame.AspectRatio);
+        }
 
         public override Matrix Orientation
         {
@@ -24,13 +35,35 @@ namespace GardaVo
             set { orientation = value; }
         }
 
-        public Matrix View { get; set; }
-        public Matrix Projection { get; set; }
+        public Matrix View
+        {
+            get { return view; }
+            set { view = value; UpdateValues(); }
+        }
+
+        public Matrix Projection
+        {
+            get { return projection; }
+            set { projection = value; UpdateValues(); }
+        }
+
         public Matrix ViewProjection { get; private set; }
-        public BoundingFrustum Frustum { get; private set; }
+        public BoundingFrustum Frustum { get { return frustum; } }
 
         public virtual void Update(GameTime gameTime) { }
-        public void SetCamerasProjectionMatrix(float aspectRatio) { throw new NotImplementedException(); }
-        public void UpdateValues() { throw new NotImplementedException(); }
+
+        public void SetCamerasProjectionMatrix(float aspectRatio)
+        {
+            Projection = Matrix.CreatePerspectiveFieldOfView(FieldOfView, aspectRatio, NearPlane, FarPlane);
+        }
+
+        /// <summary>
+        /// Recomputes ViewProjection and the frustum from View and Projection.
+        /// </summary>
+        public void UpdateValues()
+        {
+            ViewProjection = view * projection;
+            frustum.Matrix = ViewProjection;
+        }
     }
 }
