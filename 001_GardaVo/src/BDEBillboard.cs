@@ -116,7 +116,7 @@ namespace GardaVo
             indices[3] = 2;
             indices[4] = 3;
             indices[5] = 0;
-            indexBuffer = new IndexBuffer(device, typeof(short), 6, BufferUsage.WriteOnly);
+            indexBuffer = new IndexBuffer(device, IndexElementSize.SixteenBits, 6, BufferUsage.WriteOnly); // MonoGame cannot size an index type on .NET 10
             indexBuffer.SetData<short>(indices);
         }
 
