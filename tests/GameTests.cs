@@ -1,0 +1,163 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using AngryHoboPC.CommonClasses;
+using AngryHoboPC.Enemies;
+using AngryHoboPC.GameObjects;
+using AngryHoboPC.Levels;
+using AngryHoboPC.PlayerClasses;
+using AngryHoboPC.Screens;
+using GardaVo;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The game's own screens, level and player, driven through the screen manager as the
+    /// running game drives them.
+    /// </summary>
+    [Collection("Game")]
+    public class GameTests
+    {
+        private readonly GameFixture game;
+        private MainMenu menu;
+
+        public GameTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        private static BDEGameScreen[] Screens()
+        {
+            return GalnoTroGame.ScreenManager.GetScreens();
+        }
+
+        private void RunUntil(Func<bool> done, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames && !done(); i++)
+                game.Frames(1);
+            Assert.True(done(), "not reached in " + maxFrames + " frames");
+        }
+
+        /// <summary>Holds a key on MonoGame's own keyboard, as a key press would.</summary>
+        private void HoldKey(Keys key, int frames)
+        {
+            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            keys.Add(key);
+            game.Frames(frames);
+            keys.Remove(key);
+        }
+
+        private static BDEInputState Press(PlayerIndex player, Keys key)
+        {
+            BDEInputState input = new BDEInputState();
+            GamePadState pad = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(), new GamePadDPad());
+            for (int i = 0; i < BDEInputState.MaxInputs; i++)
+            {
+                input.CurrentGamePadStates[i] = pad;
+                input.LastGamePadStates[i] = pad;
+            }
+            input.CurrentKeyboardStates[(int)player] = new KeyboardState(key);
+            return input;
+        }
+
+        /// <summary>A new game's level 1, started from the main menu's Play Game entry.</summary>
+        private HoboLevel PlayLevelOne()
+        {
+            game.ClearScreens();
+            PressStartScreen.ControllingPlayerIndex = PlayerIndex.One;
+            menu = new MainMenu();
+            GalnoTroGame.ScreenManager.AddScreen(menu, PlayerIndex.One);
+            game.Frames(1);
+            menu.HandleInput(Press(PlayerIndex.One, Keys.Space), new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(25)));
+            RunUntil(() => menu.CurrentLevel.Loaded && Screens().Last() is HUD, 400);
+            return menu.CurrentLevel;
+        }
+
+        [Fact]
+        public void StartingTheGamePassesTheSplashAndPressStartToTheMainMenu()
+        {
+            game.ClearScreens();
+            GalnoTroGame.ScreenManager.AddScreen(new GalnoTroGames(), null);
+
+            // The splash lasts five seconds and takes no input.
+            RunUntil(() => Screens().Any(s => s is PressStartScreen), 400);
+            HoldKey(Keys.Space, 3);
+            RunUntil(() => Screens().Any(s => s is MainMenu), 40);
+
+            MainMenu mainMenu = Screens().OfType<MainMenu>().Single();
+            Assert.Equal(new[] { "Play Game", "Controls", "Credits", "Buy Game", "Exit" }, mainMenu.MenuEntries.Select(e => e.Text));
+            game.ClearScreens();
+        }
+
+        [Fact]
+        public void PlayGameBuildsAThreeByThreeLevelAndDrawsItLit()
+        {
+            HoboLevel level = PlayLevelOne();
+
+            // Nine tiles of nine ground slabs; the start tile around the origin has no enemies.
+            Assert.Equal(81, level.AllLevelObjects.OfType<Ground1>().Count());
+            Assert.True(level.EnemyCount > 0);
+            Assert.DoesNotContain(level.AllLevelObjects.OfType<AIPlayer>(), e => e.IsAlive && Math.Abs(e.Position.X) < 150 && Math.Abs(e.Position.Z) < 150);
+
+            game.Frames(2);
+            GraphicsDevice device = GalnoTroGame.GraphicsDeviceService.GraphicsDevice;
+            Color[] pixels = new Color[device.PresentationParameters.BackBufferWidth * device.PresentationParameters.BackBufferHeight];
+            device.GetBackBufferData(pixels);
+            // The ground under the player, in the middle of the screen, is lit, not black.
+            Color centre = pixels[pixels.Length / 2 + device.PresentationParameters.BackBufferWidth / 2];
+            Assert.True(centre.R + centre.G + centre.B > 30, "centre pixel " + centre);
+        }
+
+        [Fact]
+        public void InventoryCyclesOwnedWeaponsAndAbilitiesAndDrinksRaiseSanity()
+        {
+            Player player = (Player)PlayLevelOne().Player;
+            Inventory inventory = player.PlayerInventory;
+            GameTime time = new GameTime(TimeSpan.FromSeconds(10), TimeSpan.FromMilliseconds(25));
+
+            Assert.Same(inventory.pistol, inventory.EquippedWeapon);
+            inventory.AddWeaponToInventory((int)Items.Shotgun);
+            inventory.AddWeaponToInventory((int)Items.Flamethrower);
+            inventory.NextWeapon(time);
+            Assert.Same(inventory.shotgun, inventory.EquippedWeapon);
+            inventory.NextWeapon(time);
+            inventory.NextWeapon(time);
+            Assert.Same(inventory.pistol, inventory.EquippedWeapon);
+
+            // Breath is first; with Gas owned the search wraps past Breath, the last value.
+            Assert.Same(inventory.hoboBreath, inventory.EquippedAbility);
+            inventory.GrantPlayerAbility(Abilities.Gas);
+            inventory.NextAbility();
+            Assert.Same(inventory.hoboGas, inventory.EquippedAbility);
+            inventory.NextAbility();
+            Assert.Same(inventory.hoboBreath, inventory.EquippedAbility);
+
+            // U drinks: sanity 80 rises to the cap of 100 and the one drink is spent.
+            int drinks = inventory.NumSanityDrinks;
+            player.HandleInput(Press(PlayerIndex.One, Keys.U), time);
+            Assert.Equal(100, player.Sanity);
+            Assert.Equal(drinks - 1, inventory.NumSanityDrinks);
+        }
+
+        [Fact]
+        public void KillingEveryEnemyLoadsTheNextLevel()
+        {
+            HoboLevel level = PlayLevelOne();
+            Player player = (Player)level.Player;
+            GameTime time = new GameTime(TimeSpan.FromSeconds(10), TimeSpan.FromMilliseconds(25));
+
+            // The flamethrower's 100 damage kills any level-1 enemy.
+            foreach (AIPlayer enemy in level.AllLevelObjects.OfType<AIPlayer>().Where(e => e.IsAlive).ToList())
+                enemy.Damage(player.PlayerInventory.flamethrower, time);
+            Assert.Equal(0, level.RemainingEnemiesCount());
+
+            RunUntil(() => menu.CurrentLevel != level && menu.CurrentLevel.Loaded, 600);
+            Assert.Equal(2, menu.CurrentLevel.LevelNumber);
+        }
+    }
+}
