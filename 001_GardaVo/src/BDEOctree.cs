@@ -84,6 +84,9 @@ namespace GardaVo
                 collisionHelpers[i] = new BDECollisionHelper();
                 
                 sets[i] = new CollSettings();
+                // Each worker picks its events by Index as soon as it starts, so it is set here,
+                // before the first query.
+                sets[i].Index = i;
                 // Threads are created here but only started in LoadContent. Until then, queries
                 // return false through the Loaded check.
                 collThread[i] = new Thread(CheckForCollisionsThreaded);
