@@ -138,6 +138,8 @@ namespace GardaVo
         /// </summary>
         private void UpdateLocalVolumes()
         {
+            // The model's own sphere is kept: one rebuilt around its box would be √3 times as large.
+            BoundingSphere? sphere = null;
             if (setBox.HasValue)
                 localBox = setBox.Value;
             else if (setOOBox.HasValue)
@@ -146,19 +148,19 @@ namespace GardaVo
                 localBox = BoundingBox.CreateFromSphere(setSphere.Value);
             else if (model != null)
             {
-                BoundingSphere sphere = new BoundingSphere();
+                sphere = new BoundingSphere();
                 bool first = true;
                 foreach (ModelMesh mesh in model.Meshes)
                 {
                     BoundingSphere s = mesh.BoundingSphere.Transform(nonAnimatedBoneTransform[mesh.ParentBone.Index] * InitialRotation);
-                    sphere = first ? s : BoundingSphere.CreateMerged(sphere, s);
+                    sphere = first ? s : BoundingSphere.CreateMerged(sphere.Value, s);
                     first = false;
                 }
-                localBox = BoundingBox.CreateFromSphere(sphere);
+                localBox = BoundingBox.CreateFromSphere(sphere.Value);
             }
             else
                 return;
-            localSphere = setSphere ?? BoundingSphere.CreateFromBoundingBox(localBox);
+            localSphere = setSphere ?? sphere ?? BoundingSphere.CreateFromBoundingBox(localBox);
             localOOBox = setOOBox ?? BDEObjectOrientedBoundingBox.CreateFromBoundingBox(localBox);
         }
 
