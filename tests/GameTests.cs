@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using AngryHoboPC.CommonClasses;
 using AngryHoboPC.Enemies;
 using AngryHoboPC.GameObjects;
@@ -31,53 +30,6 @@ namespace Tests
             this.game = game;
         }
 
-        private static BDEGameScreen[] Screens()
-        {
-            return GalnoTroGame.ScreenManager.GetScreens();
-        }
-
-        private void RunUntil(Func<bool> done, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames && !done(); i++)
-                game.Frames(1);
-            Assert.True(done(), "not reached in " + maxFrames + " frames");
-        }
-
-        /// <summary>Holds a key on MonoGame's own keyboard, as a key press would.</summary>
-        private void HoldKey(Keys key, int frames)
-        {
-            List<Keys> keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            keys.Add(key);
-            game.Frames(frames);
-            keys.Remove(key);
-        }
-
-        private static BDEInputState Press(PlayerIndex player, Keys key)
-        {
-            BDEInputState input = new BDEInputState();
-            GamePadState pad = new GamePadState(new GamePadThumbSticks(), new GamePadTriggers(), new GamePadButtons(), new GamePadDPad());
-            for (int i = 0; i < BDEInputState.MaxInputs; i++)
-            {
-                input.CurrentGamePadStates[i] = pad;
-                input.LastGamePadStates[i] = pad;
-            }
-            input.CurrentKeyboardStates[(int)player] = new KeyboardState(key);
-            return input;
-        }
-
-        /// <summary>A new game's level 1, started from the main menu's Play Game entry.</summary>
-        private HoboLevel PlayLevelOne()
-        {
-            game.ClearScreens();
-            PressStartScreen.ControllingPlayerIndex = PlayerIndex.One;
-            menu = new MainMenu();
-            GalnoTroGame.ScreenManager.AddScreen(menu, PlayerIndex.One);
-            game.Frames(1);
-            menu.HandleInput(Press(PlayerIndex.One, Keys.Space), new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromMilliseconds(25)));
-            RunUntil(() => menu.CurrentLevel.Loaded && Screens().Last() is HUD, 400);
-            return menu.CurrentLevel;
-        }
-
         [Fact]
         public void StartingTheGamePassesTheSplashAndPressStartToTheMainMenu()
         {
@@ -85,11 +37,11 @@ namespace Tests
             GalnoTroGame.ScreenManager.AddScreen(new GalnoTroGames(), null);
 
             // The splash lasts five seconds and takes no input.
-            RunUntil(() => Screens().Any(s => s is PressStartScreen), 400);
-            HoldKey(Keys.Space, 3);
-            RunUntil(() => Screens().Any(s => s is MainMenu), 40);
+            game.RunUntil(() => Play.Screens().Any(s => s is PressStartScreen), 400);
+            game.HoldKey(Keys.Space, 3);
+            game.RunUntil(() => Play.Screens().Any(s => s is MainMenu), 40);
 
-            MainMenu mainMenu = Screens().OfType<MainMenu>().Single();
+            MainMenu mainMenu = Play.Screens().OfType<MainMenu>().Single();
             Assert.Equal(new[] { "Play Game", "Controls", "Credits", "Buy Game", "Exit" }, mainMenu.MenuEntries.Select(e => e.Text));
             game.ClearScreens();
         }
@@ -97,7 +49,7 @@ namespace Tests
         [Fact]
         public void PlayGameBuildsAThreeByThreeLevelAndDrawsItLit()
         {
-            HoboLevel level = PlayLevelOne();
+            HoboLevel level = game.PlayLevelOne(out menu);
 
             // Nine tiles of nine ground slabs; the start tile around the origin has no enemies.
             Assert.Equal(81, level.AllLevelObjects.OfType<Ground1>().Count());
@@ -116,7 +68,7 @@ namespace Tests
         [Fact]
         public void InventoryCyclesOwnedWeaponsAndAbilitiesAndDrinksRaiseSanity()
         {
-            Player player = (Player)PlayLevelOne().Player;
+            Player player = (Player)game.PlayLevelOne(out menu).Player;
             Inventory inventory = player.PlayerInventory;
             GameTime time = new GameTime(TimeSpan.FromSeconds(10), TimeSpan.FromMilliseconds(25));
 
@@ -139,7 +91,7 @@ namespace Tests
 
             // U drinks: sanity 80 rises to the cap of 100 and the one drink is spent.
             int drinks = inventory.NumSanityDrinks;
-            player.HandleInput(Press(PlayerIndex.One, Keys.U), time);
+            player.HandleInput(Play.Press(PlayerIndex.One, Keys.U), time);
             Assert.Equal(100, player.Sanity);
             Assert.Equal(drinks - 1, inventory.NumSanityDrinks);
         }
@@ -147,7 +99,7 @@ namespace Tests
         [Fact]
         public void KillingEveryEnemyLoadsTheNextLevel()
         {
-            HoboLevel level = PlayLevelOne();
+            HoboLevel level = game.PlayLevelOne(out menu);
             Player player = (Player)level.Player;
             GameTime time = new GameTime(TimeSpan.FromSeconds(10), TimeSpan.FromMilliseconds(25));
 
@@ -156,7 +108,7 @@ namespace Tests
                 enemy.Damage(player.PlayerInventory.flamethrower, time);
             Assert.Equal(0, level.RemainingEnemiesCount());
 
-            RunUntil(() => menu.CurrentLevel != level && menu.CurrentLevel.Loaded, 600);
+            game.RunUntil(() => menu.CurrentLevel != level && menu.CurrentLevel.Loaded, 600);
             Assert.Equal(2, menu.CurrentLevel.LevelNumber);
         }
     }
