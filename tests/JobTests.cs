@@ -219,7 +219,9 @@ namespace Tests
             HoboLevel level = game.PlayLevelOne(out menu);
             Player player = (Player)level.Player;
             Inventory inventory = player.PlayerInventory;
-            // Pickups start about 100 updates into the level.
+            // Pickups start about 100 updates into the level; meanwhile no enemy may come and block the walk.
+            foreach (AIPlayer enemy in level.AllLevelObjects.OfType<AIPlayer>())
+                enemy.Position = new Vector3(600, enemy.Position.Y, 600);
             game.Frames(110);
 
             // On level 1 a drop is a drink half the time, else nothing.
@@ -235,7 +237,7 @@ namespace Tests
 
             for (int i = 0; i < 40 && item.IsAlive; i++)
                 game.HoldKey(Keys.W, 1);
-            Assert.False(item.IsAlive);
+            Assert.False(item.IsAlive, "hobo " + player.Position + " item " + item.Position);
             Assert.Equal(drinks + 1, inventory.NumSanityDrinks);
             Assert.Equal("x " + (drinks + 1), player.DrinksCount);
         }
