@@ -14,7 +14,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// What a player can do (the jobs in /work/shared/gaps/jobs.md), each through the menus and a
+    /// What a player can do: menus, walking and turning, weapons, abilities, pickups, enemy attacks
+    /// up to game over, pause, level rewards and the trial's end. Each goes through the menus and a
     /// level started from Play Game, with real key presses where the game reads the keyboard.
     /// </summary>
     [Collection("Game")]

@@ -159,6 +159,50 @@ namespace Tests
             }
         }
 
+        private class Walker : BDEActor
+        {
+            public string Added = "Action";
+
+            public Walker() : base("oldHobo")
+            {
+                Acceleration = Vector3.Zero;
+            }
+
+            public override void GetAnimationCallBack(ref BDEAnimationBlendingInfo AnimationSettings)
+            {
+                AnimationSettings.MainAnimation = "BasicWalk";
+                AnimationSettings.AddedAnimation = Added;
+            }
+
+            public Matrix[] Bones()
+            {
+                return GetBones();
+            }
+        }
+
+        [Fact]
+        public void AddedClipIsLayeredOnTheMainClipOnlyWhileItPlays()
+        {
+            BDELevel level = new BDELevel(new BDEPlayer("oldHobo"));
+            Walker walker = new Walker();
+            level.AddGameObject(walker);
+            level.LoadContent();
+            try
+            {
+                GameTime step = new GameTime(TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1 / 40.0));
+                level.Update(step, false, false);
+                Assert.NotEqual(walker.animationPlayer1.GetSkinTransforms(), walker.Bones());
+
+                walker.Added = "";
+                level.Update(step, false, false);
+                Assert.Equal(walker.animationPlayer1.GetSkinTransforms(), walker.Bones());
+            }
+            finally
+            {
+                level.UnloadContent();
+            }
+        }
+
         [Fact]
         public void MovingActorIsPushedOutOfCorporealStaticPawn()
         {

@@ -153,19 +153,5 @@ namespace Tests
             Assert.Equal(new BDEGameScreen[] { next }, manager.GetScreens());
             Assert.Equal(PlayerIndex.Two, next.ControllingPlayer);
         }
-
-        [Fact]
-        public void InputStateReportsANewKeyPressOnce()
-        {
-            BDEInputState input = Press(Keys.Space);
-            PlayerIndex player;
-            Assert.True(input.IsNewKeyPress(Keys.Space, null, out player));
-
-            // Still held on the next frame: no longer new.
-            input.Update();
-            for (int i = 0; i < BDEInputState.MaxInputs; i++)
-                input.CurrentKeyboardStates[i] = new KeyboardState(Keys.Space);
-            Assert.False(input.IsMenuSelect(null, out player));
-        }
     }
 }

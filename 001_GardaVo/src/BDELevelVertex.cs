@@ -5,8 +5,9 @@ namespace GardaVo
     public class BDELevelVertex
     {
         /// <summary>
-        /// Read live from objectThis, so the location follows the object as it moves. Path matching
-        /// compares these values.
+        /// Read live from objectThis when it is set, so the location follows the object as it
+        /// moves; otherwise the fixed location given at construction. Path matching compares these
+        /// values.
         /// </summary>
         public Vector3 Location
         {

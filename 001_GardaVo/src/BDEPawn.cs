@@ -56,7 +56,7 @@ namespace GardaVo
         private BoundingSphere localSphere;
         private BDEObjectOrientedBoundingBox localOOBox;
         private Vector3[] corners = new Vector3[8];
-        private Matrix[] blendedBones;
+        private Matrix[] blendedBones, addedBones, addedWorld;
         private static readonly Matrix[] restBones = CreateRestBones();
 
         public BDEPawn(string objectName) : this(objectName, BoundingType.AxisAlignedBox, false) { }
@@ -226,16 +226,19 @@ namespace GardaVo
         }
 
         /// <summary>
-        /// The main slot's skin transforms, moved toward the blended slot's by 1 - BlendWeight.
-        /// Null for models without skinning; the rest pose while no clip plays.
+        /// The main slot's skin transforms, with the added slot layered on while it plays, moved
+        /// toward the blended slot's by 1 - BlendWeight. Null for models without skinning; the
+        /// rest pose while no clip plays.
         /// </summary>
-        private Matrix[] GetBones()
+        protected Matrix[] GetBones()
         {
             if (animationPlayer1 == null)
                 return null;
             Matrix[] main = animationPlayer1.GetSkinTransforms();
             if (main == null)
                 return restBones;
+            if (animationPlayer2 != null && animationPlayer2.CurrentClip != null)
+                main = LayerAddedAnimation(main.Length);
             Matrix[] blended = animationPlayer3 != null ? animationPlayer3.GetSkinTransforms() : null;
             if (blended == null || BlendWeight >= 1 || blended.Length != main.Length)
                 return main;
@@ -244,6 +247,29 @@ namespace GardaVo
             for (int i = 0; i < main.Length; i++)
                 blendedBones[i] = Matrix.Lerp(main[i], blended[i], 1 - BlendWeight);
             return blendedBones;
+        }
+
+        /// <summary>
+        /// Each bone takes the main clip's transform (relative to its parent) with the added clip's
+        /// change from the bind pose applied first; world and skin transforms then follow as
+        /// BDEAnimationPlayer computes them, from the identity root the actor animates with.
+        /// </summary>
+        private Matrix[] LayerAddedAnimation(int count)
+        {
+            BDESkinningData data = (BDESkinningData)model.Tag;
+            Matrix[] main = animationPlayer1.GetBoneTransforms(), added = animationPlayer2.GetBoneTransforms();
+            if (addedBones == null || addedBones.Length != count)
+            {
+                addedBones = new Matrix[count];
+                addedWorld = new Matrix[count];
+            }
+            for (int bone = 0; bone < count; bone++)
+            {
+                Matrix layered = added[bone] * Matrix.Invert(data.BindPose[bone]) * main[bone];
+                addedWorld[bone] = bone == 0 ? layered : layered * addedWorld[data.SkeletonHierarchy[bone]];
+                addedBones[bone] = data.InverseBindPose[bone] * addedWorld[bone];
+            }
+            return addedBones;
         }
 
         /// <summary>
