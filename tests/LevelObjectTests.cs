@@ -138,6 +138,15 @@ namespace Tests
             Assert.Equal(0.2, player.CurrentTime.TotalSeconds, 3);
             Assert.Equal(Matrix.Identity, player.GetSkinTransforms()[0]);
         }
+
+        [Fact]
+        public void ComposeTransformRebuildsWhatDecomposeTransformPacked()
+        {
+            Matrix m = Matrix.CreateScale(2) * Matrix.CreateFromYawPitchRoll(0.4f, 0.3f, 0.2f) * Matrix.CreateTranslation(3, -4, 5);
+            Matrix back = BDEAnimationPlayer.ComposeTransform(BDEAnimationPlayer.DecomposeTransform(m));
+            Vector3 point = new Vector3(1, 2, 3);
+            Assert.True(Vector3.Distance(Vector3.Transform(point, m), Vector3.Transform(point, back)) < 1e-4f, back.ToString());
+        }
     }
 
     /// <summary>

@@ -587,6 +587,8 @@ namespace GardaVo
                     {
                         startUpdate[i].Set();
                         collThread[i].Join();
+                        startUpdate[i].Close();
+                        updateComplete[i].Close();
                     }
                 }
             }

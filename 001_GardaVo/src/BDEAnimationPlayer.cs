@@ -324,18 +324,18 @@ namespace GardaVo
             translation.M11 = 1;
             translation.M12 = 0;
             translation.M13 = 0;
-            translation.M14 = transform.M11;
+            translation.M14 = 0;
             translation.M21 = 0;
             translation.M22 = 1;
             translation.M23 = 0;
-            translation.M24 = transform.M21;
+            translation.M24 = 0;
             translation.M31 = 0;
             translation.M32 = 0;
             translation.M33 = 1;
-            translation.M34 = transform.M31;
-            translation.M41 = 0;
-            translation.M42 = 0;
-            translation.M43 = 0;
+            translation.M34 = 0;
+            translation.M41 = transform.M11;
+            translation.M42 = transform.M21;
+            translation.M43 = transform.M31;
             translation.M44 = 1;
 
             Matrix scale = new Matrix();
@@ -382,16 +382,16 @@ namespace GardaVo
             // xy and xz are reused as scratch for different products in each pair below.
             xy = x * y;
             xz = z * w;
-            res.M21 = (2f * (xy + xz)) * metric;
-            res.M12 = (2f * (xy - xz)) * metric;
+            res.M12 = (2f * (xy + xz)) * metric;
+            res.M21 = (2f * (xy - xz)) * metric;
             xy = x * z;
             xz = y * w;
-            res.M31 = (2f * (xy - xz)) * metric;
-            res.M13 = (2f * (xy + xz)) * metric;
+            res.M13 = (2f * (xy - xz)) * metric;
+            res.M31 = (2f * (xy + xz)) * metric;
             xy = y * z;
             xz = x * w;
-            res.M32 = (2f * (xy + xz)) * metric;
-            res.M23 = (2f * (xy - xz)) * metric;
+            res.M23 = (2f * (xy + xz)) * metric;
+            res.M32 = (2f * (xy - xz)) * metric;
             return res;
         }
         #endregion

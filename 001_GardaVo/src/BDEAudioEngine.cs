@@ -76,7 +76,13 @@ namespace GardaVo
 
         public void UnloadContent()
         {
-
+            if (ReadyToPlay)
+            {
+                soundBank.Dispose();
+                waveBank.Dispose();
+                engine.Dispose();
+            }
+            Loaded = false;
         }
 
         public void Update()
@@ -86,6 +92,9 @@ namespace GardaVo
             {
                 return;
             }
+
+            // The engine's own update is what marks finished cues as stopped.
+            engine.Update();
             
             // While muted, Update returns here, so finished cues are neither disposed nor removed
             // and 3D positions are not refreshed until Mute is cleared.
@@ -160,12 +169,12 @@ namespace GardaVo
                 // Registers the sound as being active
                 ActiveSound activeSound = new ActiveSound();
                 // A new Guid per play lets the same cue name be active several times at once. A
-                // muted cue is still registered but never started.
+                // muted cue is neither registered nor started.
                 activeSound.Identifier = Guid.NewGuid();
                 activeSound.Instance = cue;
-                activeSounds.Add(activeSound.Identifier, activeSound);
                 if (!Mute)
                 {
+                    activeSounds.Add(activeSound.Identifier, activeSound);
                     // plays the sound
                     cue.Play();
                 }
@@ -207,10 +216,10 @@ namespace GardaVo
                 activeSound.Identifier = Guid.NewGuid();
                 activeSound.Instance = cue;
                 activeSound.Emitter = emitter;
-                activeSounds.Add(activeSound.Identifier, activeSound);
 
                 if (!Mute)
                 {
+                    activeSounds.Add(activeSound.Identifier, activeSound);
                     // If sound effects are unmuted, it plays the sound
                     cue.Play();
                 }

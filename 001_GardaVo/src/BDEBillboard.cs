@@ -144,17 +144,25 @@ namespace GardaVo
 
         public void DrawAlpha(GameTime gameTime, Texture2D lightMap, Vector2 halfPixel)
         {
-            // Only the alpha test direction changes; the camera, size, texture and light map stay
-            // as DrawOpaque left them.
+            // The billboards share one effect, so each sets its own position, size and texture
+            // again; the camera and light map stay as DrawOpaque left them.
+            PositionParam.SetValue(Position);
+            BillboardWidthParam.SetValue(Width);
+            BillboardHeightParam.SetValue(Height);
+            TextureParam.SetValue(texture);
             AlphaTestDirectionParam.SetValue(-1f);
+
+            billboardEffect.Techniques[0].Passes[0].Apply();
             device.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, elements, 0, 4, indices, 0, 2);
         }
         /// <summary>
-        /// This only drops references. The effect and texture belong to the level's ContentManager.
-        /// Any draw after this throws NullReferenceException.
+        /// The buffers made here are disposed; the effect and texture belong to the level's
+        /// ContentManager and are only dropped. Any draw after this throws NullReferenceException.
         /// </summary>
         public void UnloadContent()
         {
+            vertexBuffer.Dispose();
+            indexBuffer.Dispose();
             billboardEffect = null;
             texture = null;
             vertexBuffer = null;

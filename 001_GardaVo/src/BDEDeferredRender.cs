@@ -440,7 +440,11 @@ namespace GardaVo
             noiseTexture = null;
             coneModel = null;
             colHelper = null;
+            spriteBatch.Dispose();
             spriteBatch = null;
+            if (instanceVertexBuffer != null)
+                instanceVertexBuffer.Dispose();
+            instanceVertexBuffer = null;
 
             DirectionalLightEffect = null;
             FinalCombineEffect = null;
@@ -1318,8 +1322,10 @@ namespace GardaVo
             // The direction was normalised a few lines up, so the shader gets a unit vector
             // whatever length the light stores.
             SpotLightEffect.LightDirection.SetValue(direction);
-            SpotLightEffect.LightInnerCosine.SetValue(MathHelper.ToRadians(light.LightInnerConeAngle));
-            SpotLightEffect.LightOuterCosine.SetValue(MathHelper.ToRadians(light.LightOuterConeAngle));
+            // The cone angles are full apertures, as in the shadow projection, so the shader gets
+            // the cosines of their halves.
+            SpotLightEffect.LightInnerCosine.SetValue((float)Math.Cos(MathHelper.ToRadians(light.LightInnerConeAngle) * 0.5f));
+            SpotLightEffect.LightOuterCosine.SetValue((float)Math.Cos(MathHelper.ToRadians(light.LightOuterConeAngle) * 0.5f));
             SpotLightEffect.LightIntensity.SetValue(light.LightIntensity);
 
             SpotLightEffect.CameraPosition.SetValue(GalnoTroGame.ActiveCamera.Position);
@@ -1432,7 +1438,7 @@ namespace GardaVo
 
             // Only the rotation of this look-at matrix is kept. The eye position is dropped when
             // the box centre is set below.
-            Matrix lightMatrix = Matrix.CreateLookAt(Vector3.Up, lightDir, Vector3.Up);
+            Matrix lightMatrix = Matrix.CreateLookAt(Vector3.Zero, lightDir, Vector3.Up);
 
             BoundingBox newBox = BoundingBox.CreateFromPoints(points);
 
@@ -1501,6 +1507,16 @@ namespace GardaVo
             // turn, so the identity is returned before the square root.
             if (angle >= 1.0f)
                 return Quaternion.Identity;
+
+            // Opposite vectors have no single cross product axis, so the half turn is taken about
+            // any axis at right angles to the start.
+            if (angle <= -1.0f)
+            {
+                axis = Vector3.Cross(Vector3.UnitX, normFrom);
+                if (axis.LengthSquared() < 1e-6f)
+                    axis = Vector3.Cross(Vector3.UnitY, normFrom);
+                return Quaternion.CreateFromAxisAngle(Vector3.Normalize(axis), MathHelper.Pi);
+            }
 
             // The rotation is built from half-angle values. s equals 2·cos(θ/2), and the cross
             // product has length sin θ, so dividing it by s leaves sin(θ/2) on the axis and W ends

@@ -19,7 +19,7 @@ namespace GardaVo
             {
                 // For example, 500000 bytes gathered over 2000 ms gives 500000 / 2 / 1000 = 250
                 // thousand bytes per second.
-                if (resetTime.Milliseconds != 0)
+                if (resetTime.TotalMilliseconds != 0)
                 {
                     //Garbage accumulated per second, in thousands of bytes.
                     return ((int)(elapsedGarbage / (resetTime.TotalMilliseconds / 1000.0) / 1000.0)).ToString();

@@ -306,7 +306,7 @@ namespace GardaVo
             v1.Normalize();
             v2.Normalize();
 
-            double AngleBetween = (float)Math.Acos(Vector3.Dot(v1, v2));
+            double AngleBetween = (float)Math.Acos(MathHelper.Clamp(Vector3.Dot(v1, v2), -1f, 1f));
 
             return (float)(AngleBetween);
         }

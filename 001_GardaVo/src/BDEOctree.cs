@@ -750,6 +750,8 @@ namespace GardaVo
                     startTests[i].Set();
                     collThread[i].Join();
                 }
+                startTests[i].Close();
+                testsComplete[i].Close();
             }
             debugDraw = null;
             collisionHelpers = null;

@@ -41,8 +41,10 @@ namespace GardaVo
             // neighbour.
             closedList.Add(currentGraphNode);
             CreateAdjacentGraphNodes(currentGraphNode);
+            // A start already at the goal is the whole path.
+            pathFound = startVertex.Location == goalVertex.Location;
 
-            for (int i = 0; i < maxIterations; i++)
+            for (int i = 0; i < maxIterations && !pathFound; i++)
             {
                 if (openList.Count == 0)
                 {
@@ -83,18 +85,19 @@ namespace GardaVo
             Stack<BDELevelVertex> toTravel = new Stack<BDELevelVertex>();
 
             BDEGraphNode parentNode;
-            toTravel.Push(currentGraphNode.levelNode);
+            BDEGraphNode travelNode = currentGraphNode;
+            toTravel.Push(travelNode.levelNode);
 
             while (true)
             {
-                if (currentGraphNode.ParentNode == null)
+                if (travelNode.ParentNode == null)
                 {
                     break;
                 }
                 
-                parentNode = currentGraphNode.ParentNode;
+                parentNode = travelNode.ParentNode;
                 toTravel.Push(parentNode.levelNode);
-                currentGraphNode = parentNode;
+                travelNode = parentNode;
             }
 
             return toTravel;

@@ -41,6 +41,7 @@ namespace GardaVo
         {
             foreach (BDEGameScreen screen in screens)
                 screen.UnloadContent();
+            GalnoTroGame.AudioEngine.UnloadContent();
         }
 
         public override void Update(GameTime gameTime)

@@ -185,14 +185,14 @@ void main()
     float a = clamp(1.0 - length(L) / lightRadius, 0.0, 1.0);
     gl_FragColor = vec4(Color * max(dot(N, normalize(L)), 0.0) * a * lightIntensity, 0.0);
 }"));
-        // The cone angles are full angles in radians.
+        // The cone "angles" arrive as the cosines of the half cone angles.
         Write(fx, "SpotLight", light + volume + "float3 lightDirection; float LightInnerConeAngle; float LightOuterConeAngle; float LightIntensity;" + shadows,
             ("SpotLight", VolumeVS, Lit + Shadow + @"void main()
 {
     gbuffer();
     vec3 L = lightPosition - P;
     float a = clamp(1.0 - length(L) / lightRadius, 0.0, 1.0);
-    float c = smoothstep(cos(LightOuterConeAngle * 0.5), cos(LightInnerConeAngle * 0.5), dot(-normalize(L), normalize(lightDirection)));
+    float c = smoothstep(LightOuterConeAngle, LightInnerConeAngle, dot(-normalize(L), normalize(lightDirection)));
     gl_FragColor = vec4(Color * max(dot(N, normalize(L)), 0.0) * a * c * LightIntensity * shadow(), 0.0);
 }"));
         Write(fx, "CombineFinal", "texture colorMap; texture lightMap; float2 halfPixel;", ("CombineFinal", QuadVS, @"varying vec4 vTexCoord0;
