@@ -88,6 +88,11 @@ namespace Tests
             Assert.Same(inventory.hoboGas, inventory.EquippedAbility);
             inventory.NextAbility();
             Assert.Same(inventory.hoboBreath, inventory.EquippedAbility);
+            // Previous steps back through the owned abilities in the order they were granted.
+            inventory.PreviousAbility();
+            Assert.Same(inventory.hoboGas, inventory.EquippedAbility);
+            inventory.PreviousAbility();
+            Assert.Same(inventory.hoboBreath, inventory.EquippedAbility);
 
             // U drinks: sanity 80 rises to the cap of 100 and the one drink is spent.
             int drinks = inventory.NumSanityDrinks;

@@ -200,7 +200,7 @@ namespace Tests
         }
 
         [Fact]
-        public void QBreathesOnTheEnemyAheadAndEmptiesTheCharge()
+        public void QBreathesOnTheEnemyAheadAndEmptiesTheChargeAndGasHitsTheEnemyBehind()
         {
             HoboLevel level = game.PlayLevelOne(out menu);
             Player player = (Player)level.Player;
@@ -212,6 +212,17 @@ namespace Tests
             Assert.True(player.PlayerInventory.hoboBreath.Used);
             Assert.True(player.AbilityProgress < 0.1f);
             game.RunUntil(() => enemy.Life < life, 40);
+
+            // With Gas granted, 2 switches to it, and Q sends it out of the hobo's back.
+            player.PlayerInventory.GrantPlayerAbility(Abilities.Gas);
+            game.HoldKey(Keys.D2, 1);
+            Assert.Same(player.PlayerInventory.hoboGas, player.PlayerInventory.EquippedAbility);
+            player.IncrementAbilityProgress(100);
+            AIPlayer behind = EnemyAhead(level, -20, 1);
+            life = behind.Life;
+            game.Frames(2);
+            game.HoldKey(Keys.Q, 1);
+            game.RunUntil(() => behind.Life < life, 40);
         }
 
         [Fact]
@@ -273,6 +284,12 @@ namespace Tests
             Player player = (Player)level.Player;
             game.Frames(5);
 
+            // Keyboard-only play, with no pad now or before, does not pause.
+            BDEInputState keyboardOnly = new BDEInputState();
+            keyboardOnly.CurrentKeyboardStates[0] = new KeyboardState(Keys.W);
+            player.HandleInput(keyboardOnly, Time);
+            Assert.DoesNotContain(Play.Screens(), s => s is PauseScreen);
+
             game.HoldKey(Keys.P, 1);
             PauseScreen pause = Assert.IsType<PauseScreen>(Play.Screens().Last());
             Vector3 position = player.Position;
@@ -283,6 +300,8 @@ namespace Tests
             game.RunUntil(() => !Play.Screens().Contains(pause), 10);
             game.HoldKey(Keys.W, 4);
             Assert.NotEqual(position, player.Position);
+            // The short pause cue played on leaving ends, and the level's audio update disposes it.
+            game.RunUntil(() => PauseScreen.pauseMusic.IsDisposed, 400);
 
             game.HoldKey(Keys.P, 1);
             pause = Assert.IsType<PauseScreen>(Play.Screens().Last());

@@ -61,7 +61,7 @@ namespace Tests
 
         /// <summary>
         /// Plugs an idle virtual controller into MonoGame's SDL (as stubs/GamePadHook does for
-        /// the game), since play pauses for "RE-CONNECT CONTROLLER" without a pad.
+        /// the game), so play runs as with a pad plugged in.
         /// </summary>
         public static void PlugInPad()
         {

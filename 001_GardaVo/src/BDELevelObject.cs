@@ -34,7 +34,6 @@ namespace GardaVo
             OO = ObjectAlignedBox,
             OOBB = ObjectAlignedBox,
             Actor = ObjectAlignedBox,
-            StaticObject2RaysCheck = ObjectAlignedBox,
             RayStatic = Ray,
             FrustumActor = Frustum,
         }

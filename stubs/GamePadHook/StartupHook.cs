@@ -1,4 +1,5 @@
-// Stand-in for a gamepad, which the game needs and these machines (no pad, no uinput) lack.
+// Stand-in for a gamepad, which the game reads for every player and these machines (no pad,
+// no uinput) lack.
 // Loaded through DOTNET_STARTUP_HOOKS, it plugs four idle virtual controllers into the libSDL2
 // that MonoGame has loaded, so GamePad.GetState(PlayerIndex.One..Four).IsConnected is true.
 // The game's code is unchanged; a player with a real pad needs none of this.

@@ -83,6 +83,7 @@ namespace AngryHoboPC.CommonClasses
                 if (shouldDie)
                 {
                     IsAlive = false;
+                    aliveTime = TimeSpan.Zero;
                 }
             }
         }

@@ -14,11 +14,9 @@ namespace AngryHoboPC.Levels
         {
         }
 
-        /// <summary>
-        /// The connects flag is accepted but not stored in ConnectingEdge.
-        /// </summary>
         public HoboEdge(HoboNode nodeA, HoboNode nodeB, int cost, bool connects) : base(nodeA, nodeB, cost)
         {
+            ConnectingEdge = connects;
         }
     }
 }

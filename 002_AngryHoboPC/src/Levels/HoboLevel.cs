@@ -57,6 +57,7 @@ namespace AngryHoboPC.Levels
         public string EnemyCountString { get; set; }
 
         Random rand;
+        static Random dropRandom = new Random();
 
         public int EnemyCount = 0;
 
@@ -397,9 +398,8 @@ namespace AngryHoboPC.Levels
             if (itemsOnGround >= MaxItemsOnGround)
                 return;
 
-            // A new unseeded Random on every call; calls made close together can get the same
-            // sequence.
-            Random rand = new Random();
+            // One generator for every drop, so kills close together still roll independently.
+            Random rand = dropRandom;
 
             // Rolls 0 to weapon count. Each case tries an ammo type the player owns, then falls
             // through to the next, and ends with a 50% chance of a sanity drink or no drop.

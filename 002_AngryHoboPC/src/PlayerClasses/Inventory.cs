@@ -451,8 +451,8 @@ namespace AngryHoboPC.PlayerClasses
             int selectedItem = 0;
 
             int count = 0;
-            // This counts position in dictionary order, but position is then used below as a key
-            // into the AbilityID dictionary.
+            // This counts position in dictionary order, and the ability is then taken by that
+            // position.
             foreach (var item in currentAbilities)
             {
                 if ((int)this.EquippedAbility.AbilityID == item.Key)
@@ -470,7 +470,7 @@ namespace AngryHoboPC.PlayerClasses
                 selectedItem--;
             }
 
-            SetAbility(currentAbilities[selectedItem]);
+            SetAbility(currentAbilities.Values.ElementAt(selectedItem));
         }
 
         public void SetAbility(Ability ability)

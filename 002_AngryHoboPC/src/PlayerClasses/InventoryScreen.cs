@@ -105,13 +105,13 @@ namespace AngryHoboPC.PlayerClasses
             y = (gd.Viewport.Height - (3 * InventoryItemHeight / 2));
             Rectangle weaponDisplay = new Rectangle(x, y, InventoryItemWidth, InventoryItemHeight);
             sb.Draw(InventoryMain, weaponDisplay, new Rectangle(0, 28, InventoryItemWidth, InventoryItemHeight), Color.White);
-            // The weapon column's arrows follow the same item scroll state as the left column.
-            if (playerInventory.FirstDisplayedItemIndex > 0)
+            // The weapon column's arrows follow the weapon scroll state.
+            if (playerInventory.FirstDisplayedWeaponIndex > 0)
             {
                 Rectangle displayArea2 = new Rectangle(x, y - InventoryPreviousHeight, InventoryPreviousWidth, InventoryPreviousHeight);
                 sb.Draw(InventoryMain, displayArea2, new Rectangle(0, 4, InventoryPreviousWidth, InventoryPreviousHeight), Color.White);
             }
-            if (playerInventory.FirstDisplayedItemIndex + playerInventory.MaxNumberItemDisplayed < playerInventory.InventoryAbilityCount)
+            if (playerInventory.FirstDisplayedWeaponIndex + playerInventory.MaxNumberItemDisplayed < playerInventory.InventoryWeaponCount)
             {
                 Rectangle displayArea2 = new Rectangle(x, y + InventoryItemHeight, InventoryPreviousWidth, InventoryPreviousHeight);
                 sb.Draw(InventoryMain, displayArea2, new Rectangle(0, 265, InventoryPreviousWidth, InventoryPreviousHeight), Color.White);

@@ -159,9 +159,8 @@ namespace AngryHoboPC.PlayerClasses
                 GalnoTroGame.ScreenManager.AddScreen(new PauseScreen(this));
             }
 
-            // A disconnected gamepad pauses every frame it stays disconnected, so keyboard-only
-            // play keeps opening pause screens while the player screen handles input.
-            if (!gamePadState.IsConnected)
+            // Unplugging the gamepad pauses; keyboard-only play, with no pad before either, goes on.
+            if (!gamePadState.IsConnected && oldGamePadState.IsConnected)
             {
                 GalnoTroGame.AudioEngine.StopAudio();
                 PlayCue("Pause", ref Noise);
