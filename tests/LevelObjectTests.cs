@@ -26,8 +26,8 @@ namespace Tests
             List<BDEPawn> pawns = new List<BDEPawn>();
             for (int i = 0; i < 16; i++)
             {
-                BDELevelObject.BoundingType type = i % 3 == 0 ? BDELevelObject.BoundingType.Box
-                    : i % 3 == 1 ? BDELevelObject.BoundingType.Sphere : BDELevelObject.BoundingType.OO;
+                BDELevelObject.BoundingType type = i % 3 == 0 ? BDELevelObject.BoundingType.AxisAlignedBox
+                    : i % 3 == 1 ? BDELevelObject.BoundingType.Sphere : BDELevelObject.BoundingType.ObjectAlignedBox;
                 BDEPawn pawn = new BDEPawn("Box", type);
                 pawn.SetAABoundingBox(new BoundingBox(-Vector3.One, Vector3.One));
                 pawn.SetBoundingSphere(new BoundingSphere(Vector3.Zero, 1));
@@ -161,7 +161,7 @@ namespace Tests
 
         private class Crate : BDEActor
         {
-            public Crate() : base("Box", BoundingType.AABB)
+            public Crate() : base("Box", BoundingType.AxisAlignedBox)
             {
                 SetAABoundingBox(new BoundingBox(-Vector3.One, Vector3.One));
                 Acceleration = Vector3.Zero;
@@ -216,7 +216,7 @@ namespace Tests
         public void MovingActorIsPushedOutOfCorporealStaticPawn()
         {
             BDELevel level = new BDELevel(new BDEPlayer("oldHobo"));
-            BDEPawn wall = new BDEPawn("Box", BDELevelObject.BoundingType.Static);
+            BDEPawn wall = new BDEPawn("Box", BDELevelObject.BoundingType.AxisAlignedBox);
             wall.SetAABoundingBox(new BoundingBox(new Vector3(-5, 0, -5), new Vector3(5, 10, 5)));
             Crate crate = new Crate();
             // Half a unit inside the wall's +Z face.

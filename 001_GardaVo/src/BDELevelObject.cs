@@ -15,7 +15,7 @@ namespace GardaVo
     public class BDELevelObject
     {
         /// <summary>
-        /// The five shapes the octree tests, and the other names the game gives them.
+        /// The five shapes the octree tests, and None for an object given no shape of its own.
         /// </summary>
         public enum BoundingType
         {
@@ -25,17 +25,6 @@ namespace GardaVo
             Ray,
             Frustum,
             None = Ray,
-            Full = Sphere,
-            AABB = AxisAlignedBox,
-            AABoundingBox = AxisAlignedBox,
-            Box = AxisAlignedBox,
-            Static = AxisAlignedBox,
-            PerfectFit = AxisAlignedBox,
-            OO = ObjectAlignedBox,
-            OOBB = ObjectAlignedBox,
-            Actor = ObjectAlignedBox,
-            RayStatic = Ray,
-            FrustumActor = Frustum,
         }
 
         private readonly Guid identifier = Guid.NewGuid();

@@ -16,7 +16,7 @@ namespace AngryHoboPC.CommonClasses
         Cue FlameNoise;
 
         public Flamethrower(Player player)
-            : base(4, "flamethrower-nozzle", BoundingType.Actor, player)
+            : base(4, "flamethrower-nozzle", BoundingType.ObjectAlignedBox, player)
         {
             Scale = new Vector3(1f, 1f, 1f);
 

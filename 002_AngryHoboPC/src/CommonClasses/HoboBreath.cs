@@ -116,7 +116,7 @@ namespace AngryHoboPC.CommonClasses
             // Collision damage runs only on even StaggerCount values.
             if (StaggerCount % 2 == 0)
             {
-                if (!player.Level.CheckForCollisions(BDELevelObject.BoundingType.OOBB, box, ref hitResults))
+                if (!player.Level.CheckForCollisions(BDELevelObject.BoundingType.ObjectAlignedBox, box, ref hitResults))
                     return;
 
                 foreach (BDECollisionResult result in hitResults)

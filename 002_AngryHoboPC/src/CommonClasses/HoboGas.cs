@@ -98,7 +98,7 @@ namespace AngryHoboPC.CommonClasses
                     this.TickCounter = gameTime.TotalGameTime;
                     if (StaggerCount % 2 == 0)
                     {
-                        if (player.Level.CheckForCollisions(BoundingType.OOBB, box, ref hitResults))
+                        if (player.Level.CheckForCollisions(BoundingType.ObjectAlignedBox, box, ref hitResults))
                         {
                             foreach (BDECollisionResult hitResult in hitResults)
                             {

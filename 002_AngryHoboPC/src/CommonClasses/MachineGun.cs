@@ -19,7 +19,7 @@ namespace AngryHoboPC.CommonClasses
         Dust dust;
 
         public MachineGun(Player player)
-            : base(9, "machinegun", BoundingType.Actor, player)
+            : base(9, "machinegun", BoundingType.ObjectAlignedBox, player)
         {
             Scale = new Vector3(1f / 100f, 1f / 100f, 1f / 100f);
 
@@ -114,7 +114,7 @@ namespace AngryHoboPC.CommonClasses
 
                 {
 
-                    if (Level.CheckForCollisions(BoundingType.RayStatic, ri, ref updateResults))
+                    if (Level.CheckForCollisions(BoundingType.Ray, ri, ref updateResults))
                     {
                         float minDepth = float.MaxValue;
 

@@ -131,7 +131,7 @@ namespace AngryHoboPC.CommonClasses
 
         private bool Collides(BoundingFrustum frus)
         {
-            _currentLevel.CheckForCollisions(BoundingType.FrustumActor, frus, ref res);
+            _currentLevel.CheckForCollisions(BoundingType.Frustum, frus, ref res);
 
             int collisions = 0;
 

@@ -24,7 +24,7 @@ namespace AngryHoboPC.CommonClasses
         Dust dust;
 
         public Pistol(Player player)
-            : base(2, "springfield", BoundingType.Actor, player)
+            : base(2, "springfield", BoundingType.ObjectAlignedBox, player)
         {
             Scale = new Vector3(0.12f, 0.12f, 0.12f);
 
@@ -117,7 +117,7 @@ namespace AngryHoboPC.CommonClasses
 
                 {
                     
-                    if (Level.CheckForCollisions(BoundingType.RayStatic, ri, ref updateResults))
+                    if (Level.CheckForCollisions(BoundingType.Ray, ri, ref updateResults))
                     {
                         float minDepth = float.MaxValue;
 

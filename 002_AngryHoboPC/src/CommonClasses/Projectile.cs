@@ -24,7 +24,7 @@ namespace AngryHoboPC.CommonClasses
 
         public Matrix ProjectileInitialOrientation;
 
-        public Projectile() : base("bullet", BoundingType.Actor)
+        public Projectile() : base("bullet", BoundingType.ObjectAlignedBox)
         {
             Scale = new Vector3(0.003f, 0.003f, 0.003f);
 

@@ -11,7 +11,7 @@ namespace AngryHoboPC.CommonClasses
         private ShotgunSmoke smoke;
 
         public Shotgun(Player player)
-            : base(1, "shotgun", BoundingType.Full, player)
+            : base(1, "shotgun", BoundingType.Sphere, player)
         {
             Scale = new Vector3(0.01f, 0.015f, 0.03f);
             Offset = new Vector3(-1.25f, 2.5f, 2f);
@@ -59,7 +59,7 @@ namespace AngryHoboPC.CommonClasses
 
             // Every AIPlayer inside the sphere is damaged once per shot, making this an area blast
             // rather than a single target.
-            if (Level.CheckForCollisions(BoundingType.Full, BoundingSphere, ref fireweaponResults))
+            if (Level.CheckForCollisions(BoundingType.Sphere, BoundingSphere, ref fireweaponResults))
             {
                 foreach (BDECollisionResult result in fireweaponResults)
                 {

@@ -397,7 +397,7 @@ namespace AngryHoboPC.Enemies
                 {
                     secondsSinceCheck = gameTime.TotalGameTime.TotalSeconds;
                     Ray ray = new Ray(this.Position, player.Position - this.Position);
-                    Level.CheckForCollisions(BDELevelObject.BoundingType.None, ray, ref colResults);
+                    Level.CheckForCollisions(BDELevelObject.BoundingType.Ray, ray, ref colResults);
                     float distanceFromPlayer = (player.Position - this.Position).Length();
                     float minCollisionDepth = float.MaxValue;
                     foreach (BDECollisionResult result in colResults)

@@ -12,7 +12,7 @@ namespace AngryHoboPC.GameObjects
     class Bench : BDEPawn
     {
         public Bench()
-            : base("bench", BDELevelObject.BoundingType.Box)
+            : base("bench", BDELevelObject.BoundingType.AxisAlignedBox)
         {
             Vector3 Min = new Vector3(-8, 0, -3);
             Vector3 Max = new Vector3(8, 3, 3);

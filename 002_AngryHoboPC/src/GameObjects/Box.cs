@@ -9,7 +9,7 @@ namespace AngryHoboPC.GameObjects
     class Box : BDEPawn
     {
         public Box()
-            : base("Box", BoundingType.Static)
+            : base("Box", BoundingType.AxisAlignedBox)
         {
         }
     }
@@ -39,7 +39,7 @@ namespace AngryHoboPC.GameObjects
         }
 
         public StreetLight1(BDELevel Level)
-            : base("lightpole", BoundingType.Static)
+            : base("lightpole", BoundingType.AxisAlignedBox)
         {
             Light = Levels.LevelTile.GetLight();
 

@@ -12,7 +12,7 @@ namespace AngryHoboPC.GameObjects
     {
 
         public Building1()
-            : base("Building1", BoundingType.Static, true)
+            : base("Building1", BoundingType.AxisAlignedBox, true)
         {
             Vector3 min = new Vector3(-500f, 0f, -500f);
             Vector3 max = new Vector3(500f, 900f, 500f);

@@ -6,7 +6,7 @@ namespace AngryHoboPC.GameObjects
     public class Ground1 : GardaVo.BDEPawn
     {
         public Ground1()
-            : base("groundPlane", GardaVo.BDELevelObject.BoundingType.AABB, true)
+            : base("groundPlane", GardaVo.BDELevelObject.BoundingType.AxisAlignedBox, true)
         {
             // Uniform scale for the ground model; the box below is set directly in world units and
             // does not follow it.

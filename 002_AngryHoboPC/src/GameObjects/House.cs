@@ -12,7 +12,7 @@ namespace AngryHoboPC.GameObjects
         /// by 100.
         /// </summary>
         public House()
-            : base("House", BoundingType.PerfectFit, true)
+            : base("House", BoundingType.AxisAlignedBox, true)
         {
             Vector3 MinVert = new Vector3(-125, 0, -125);
             Vector3 MaxVert = new Vector3(125, 225, 125);

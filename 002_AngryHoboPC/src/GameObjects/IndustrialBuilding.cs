@@ -9,7 +9,7 @@ namespace AngryHoboPC.GameObjects
         /// <summary>
         /// The bounding box spans 500 x 450 x 500 model units before the 0.1 scale is applied.
         /// </summary>
-        public IndustrialBuilding() : base("industrialbuilding", BoundingType.AABoundingBox, true)
+        public IndustrialBuilding() : base("industrialbuilding", BoundingType.AxisAlignedBox, true)
         {
             Vector3 boundingMin = new Vector3(-250, 0, -150);
             Vector3 boundingMax = new Vector3(250, 450, 350);

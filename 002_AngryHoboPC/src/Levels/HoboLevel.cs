@@ -813,25 +813,25 @@ namespace AngryHoboPC.Levels
 
             for (int x = 0; x < MaxItemsOnGround; x++)
             {
-                Item it = new Item((int)AngryHoboPC.CommonClasses.Items.MachineGun, "pistoldrop", BDELevelObject.BoundingType.Box);
+                Item it = new Item((int)AngryHoboPC.CommonClasses.Items.MachineGun, "pistoldrop", BDELevelObject.BoundingType.AxisAlignedBox);
                 it.IsAlive = false;
                 it.Scale = new Vector3(.5f, .5f, .5f);
                 it.Position = Vector3.Zero;
                 machinegunAmmo.Add(it);
 
-                Item it1 = new Item((int)AngryHoboPC.CommonClasses.Items.Shotgun, "shotgundrop", BDELevelObject.BoundingType.Box);
+                Item it1 = new Item((int)AngryHoboPC.CommonClasses.Items.Shotgun, "shotgundrop", BDELevelObject.BoundingType.AxisAlignedBox);
                 it1.IsAlive = false;
                 it1.Scale = new Vector3(.2f, .2f, .2f);
                 it1.Position = Vector3.Zero;
                 shotgunAmmo.Add(it1);
 
-                Item it2 = new Item((int)AngryHoboPC.CommonClasses.Items.Flamethrower, "flamedrop", BDELevelObject.BoundingType.Box);
+                Item it2 = new Item((int)AngryHoboPC.CommonClasses.Items.Flamethrower, "flamedrop", BDELevelObject.BoundingType.AxisAlignedBox);
                 it2.IsAlive = false;
                 it2.Scale = new Vector3(.2f, .2f, .2f);
                 it2.Position = Vector3.Zero;
                 flamethrowerAmmo.Add(it2);
 
-                Item it3 = new Item((int)AngryHoboPC.CommonClasses.Items.SanityDrink, "sanityjuice", BDELevelObject.BoundingType.Box);
+                Item it3 = new Item((int)AngryHoboPC.CommonClasses.Items.SanityDrink, "sanityjuice", BDELevelObject.BoundingType.AxisAlignedBox);
                 it3.IsAlive = false;
                 it3.Scale = new Vector3(.5f, .5f, .5f);
                 it3.Position = Vector3.Zero;

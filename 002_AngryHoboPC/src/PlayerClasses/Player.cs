@@ -92,7 +92,7 @@ namespace AngryHoboPC.PlayerClasses
         #region Player Methods
 
         public Player()
-            : base("oldHobo", BDELevelObject.BoundingType.OO)
+            : base("oldHobo", BDELevelObject.BoundingType.ObjectAlignedBox)
         {
             BDEObjectOrientedBoundingBox boundingBox = new BDEObjectOrientedBoundingBox(new Vector3(0,0,0), new Vector3(4,8,4), Quaternion.Identity);
             SetOOBoundingBox(boundingBox);
