@@ -543,7 +543,7 @@ namespace GardaVo
             BoundingBox bBox;
             BoundingBox otherBox;
             BDEObjectOrientedBoundingBox oobb;
-            BDEObjectOrientedBoundingBox oobct;
+            BDEObjectOrientedBoundingBox otherOobb;
             
             if (BoundingObject == null)
             {
@@ -678,8 +678,8 @@ namespace GardaVo
                                 break;
                             case BDELevelObject.BoundingType.ObjectAlignedBox:
                                 oobb = (BDEObjectOrientedBoundingBox)BoundingObject;
-                                oobct = pawn.OOBoundingBox;
-                                Coll = collisionHelper.GetIntersection(ref oobb, ref oobct,
+                                otherOobb = pawn.OOBoundingBox;
+                                Coll = collisionHelper.GetIntersection(ref oobb, ref otherOobb,
                                     ReturnPhysicsData,
                                     out colData);
                                 if (Coll)
