@@ -305,9 +305,7 @@ namespace GardaVo
             v1.Normalize();
             v2.Normalize();
 
-            double AngleBetween = (float)Math.Acos(MathHelper.Clamp(Vector3.Dot(v1, v2), -1f, 1f));
-
-            return (float)(AngleBetween);
+            return (float)Math.Acos(MathHelper.Clamp(Vector3.Dot(v1, v2), -1f, 1f));
         }
 
         public override void HandleInput(BDEInputState input, GameTime gameTime)
