@@ -788,18 +788,15 @@ namespace GardaVo
                 // depending on the type, call the necessary draw commands
                 if (light is BDEDirectionalLight)
                 {
-                    BDEDirectionalLight dLight = (BDEDirectionalLight)light;
-                    DrawDirectionalLight(dLight);
+                    DrawDirectionalLight((BDEDirectionalLight)light);
                 }
                 else if (light is BDEPointLight)
                 {
-                    BDEPointLight pLight = (BDEPointLight)light;
-                    DrawPointLight(pLight);
+                    DrawPointLight((BDEPointLight)light);
                 }
                 else if (light is BDESpotLight)
                 {
-                    BDESpotLight sLight = (BDESpotLight)light;
-                    DrawSpotLight(sLight);
+                    DrawSpotLight((BDESpotLight)light);
                 }
             }
             #endregion
@@ -1415,15 +1412,11 @@ namespace GardaVo
             // get our camera frustum bounding box
             BoundingBox cameraBox = BoundingBox.CreateFromPoints(GalnoTroGame.ActiveCamera.Frustum.GetCorners());
 
-            // create a reminder vector that we will set each time
-            Vector3 reminder = new Vector3();
-
             // get the center of the box
             Vector3 comb = cameraBox.Max + cameraBox.Min;
             // The centre is the midpoint of the camera frustum's axis-aligned box. It later
             // replaces the oriented box's centre.
             Vector3 boxCenter = comb * 0.5f;
-            reminder = boxCenter;
 
             // create a new bounding box from the cameraBox, using the point within our lght's frustum
             //
@@ -1450,11 +1443,10 @@ namespace GardaVo
             BDEObjectOrientedBoundingBox objBox = BDEObjectOrientedBoundingBox.CreateFromBoundingBox(newBox);
 
             // get out the orientation
-            Matrix orientMatrix = lightMatrix;
-            Quaternion orient = Quaternion.CreateFromRotationMatrix(orientMatrix);
+            Quaternion orient = Quaternion.CreateFromRotationMatrix(lightMatrix);
 
             objBox.Orientation = orient;
-            objBox.Center = reminder;
+            objBox.Center = boxCenter;
 
             return objBox;
         }
