@@ -711,7 +711,7 @@ namespace GardaVo
                     Vector3 camPos = GalnoTroGame.ActiveCamera.Position;
 
                     // loop through our collision results to do a second check for our light object
-                    bool hasMesh = false;
+                    bool hasActor = false;
 
                     foreach (BDECollisionResult res in shadowCasterResults)
                     {
@@ -728,7 +728,7 @@ namespace GardaVo
                             // Actors may be animating, so a light with an actor in range has its
                             // shadow map redrawn every frame.
                             if (res.CollisionObject is BDEActor)
-                                hasMesh = true; //animation possible
+                                hasActor = true; //animation possible
                         }
                     }
 
@@ -737,7 +737,7 @@ namespace GardaVo
                     // 1)its not dirty
                     // 2) there is an actor animted
                     // 3) the light was just noted to be dirty
-                    if (!light.ShadowMapDrawn || hasMesh || checkForShadows)
+                    if (!light.ShadowMapDrawn || hasActor || checkForShadows)
                     {
                         device.SetRenderTarget(light.ShadowMap);
                         // Target and depth are cleared in two calls. The map starts white and at
