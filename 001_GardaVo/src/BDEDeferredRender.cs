@@ -1342,9 +1342,6 @@ namespace GardaVo
             // calculate the distance between the camera and light center
             float cameraToCenter = Vector3.Distance(GalnoTroGame.ActiveCamera.Position, position);
 
-            // sqRad holds the plain radius and is compared with the unsquared distance below.
-            float sqRad = radius;
-
             // get the near and far planes of our frustum and calculate the intersection
             // type between the frustum and the light's bounding sphere
             Plane far = GalnoTroGame.ActiveCamera.Frustum.Far;
@@ -1366,7 +1363,7 @@ namespace GardaVo
             }
             else
             {
-                if (cameraToCenter > sqRad)
+                if (cameraToCenter > radius)
                 {
                     device.RasterizerState = RasterizerState.CullClockwise;
                 }
