@@ -711,7 +711,7 @@ namespace GardaVo
                     Vector3 camPos = GalnoTroGame.ActiveCamera.Position;
 
                     // loop through our collision results to do a second check for our light object
-                    bool hasMesh = false;
+                    bool hasActor = false;
 
                     foreach (BDECollisionResult res in shadowCasterResults)
                     {
@@ -728,7 +728,7 @@ namespace GardaVo
                             // Actors may be animating, so a light with an actor in range has its
                             // shadow map redrawn every frame.
                             if (res.CollisionObject is BDEActor)
-                                hasMesh = true; //animation possible
+                                hasActor = true; //animation possible
                         }
                     }
 
@@ -737,7 +737,7 @@ namespace GardaVo
                     // 1)its not dirty
                     // 2) there is an actor animted
                     // 3) the light was just noted to be dirty
-                    if (!light.ShadowMapDrawn || hasMesh || checkForShadows)
+                    if (!light.ShadowMapDrawn || hasActor || checkForShadows)
                     {
                         device.SetRenderTarget(light.ShadowMap);
                         // Target and depth are cleared in two calls. The map starts white and at
@@ -788,18 +788,15 @@ namespace GardaVo
                 // depending on the type, call the necessary draw commands
                 if (light is BDEDirectionalLight)
                 {
-                    BDEDirectionalLight dLight = (BDEDirectionalLight)light;
-                    DrawDirectionalLight(dLight);
+                    DrawDirectionalLight((BDEDirectionalLight)light);
                 }
                 else if (light is BDEPointLight)
                 {
-                    BDEPointLight pLight = (BDEPointLight)light;
-                    DrawPointLight(pLight);
+                    DrawPointLight((BDEPointLight)light);
                 }
                 else if (light is BDESpotLight)
                 {
-                    BDESpotLight sLight = (BDESpotLight)light;
-                    DrawSpotLight(sLight);
+                    DrawSpotLight((BDESpotLight)light);
                 }
             }
             #endregion
@@ -1345,9 +1342,6 @@ namespace GardaVo
             // calculate the distance between the camera and light center
             float cameraToCenter = Vector3.Distance(GalnoTroGame.ActiveCamera.Position, position);
 
-            // sqRad holds the plain radius and is compared with the unsquared distance below.
-            float sqRad = radius;
-
             // get the near and far planes of our frustum and calculate the intersection
             // type between the frustum and the light's bounding sphere
             Plane far = GalnoTroGame.ActiveCamera.Frustum.Far;
@@ -1369,7 +1363,7 @@ namespace GardaVo
             }
             else
             {
-                if (cameraToCenter > sqRad)
+                if (cameraToCenter > radius)
                 {
                     device.RasterizerState = RasterizerState.CullClockwise;
                 }
@@ -1415,15 +1409,11 @@ namespace GardaVo
             // get our camera frustum bounding box
             BoundingBox cameraBox = BoundingBox.CreateFromPoints(GalnoTroGame.ActiveCamera.Frustum.GetCorners());
 
-            // create a reminder vector that we will set each time
-            Vector3 reminder = new Vector3();
-
             // get the center of the box
             Vector3 comb = cameraBox.Max + cameraBox.Min;
             // The centre is the midpoint of the camera frustum's axis-aligned box. It later
             // replaces the oriented box's centre.
             Vector3 boxCenter = comb * 0.5f;
-            reminder = boxCenter;
 
             // create a new bounding box from the cameraBox, using the point within our lght's frustum
             //
@@ -1450,11 +1440,10 @@ namespace GardaVo
             BDEObjectOrientedBoundingBox objBox = BDEObjectOrientedBoundingBox.CreateFromBoundingBox(newBox);
 
             // get out the orientation
-            Matrix orientMatrix = lightMatrix;
-            Quaternion orient = Quaternion.CreateFromRotationMatrix(orientMatrix);
+            Quaternion orient = Quaternion.CreateFromRotationMatrix(lightMatrix);
 
             objBox.Orientation = orient;
-            objBox.Center = reminder;
+            objBox.Center = boxCenter;
 
             return objBox;
         }
