@@ -56,7 +56,7 @@ namespace GardaVo
         /// <summary>
         /// Each actor uses these threads to update its animations
         /// </summary>
-        Thread[] collThread;
+        Thread[] animationThreads;
         
         /// <summary>
         /// Both event arrays are manual-reset. The worker resets startUpdate itself, and Update
@@ -163,13 +163,13 @@ namespace GardaVo
         private bool Live = true;
 
         /// <summary>
-        /// One-element arrays passed to SetProcessorAffinity: slot 0 uses 3, slot 1 uses 4 and slot
-        /// 2 uses 5.
+        /// One-element arrays of Xbox 360 hardware thread numbers passed to SetProcessorAffinity:
+        /// slot 0 uses 3, slot 1 uses 4 and slot 2 uses 5; thread 1 is not used.
         /// </summary>
-        private int[] hardWareAff1 = new int[] { 1 };
-        private int[] hardWareAff3 = new int[] { 3 };
-        private int[] hardWareAff4 = new int[] { 4 };       
-        private int[] hardWareAff5 = new int[] { 5 };
+        private int[] hardwareThread1 = new int[] { 1 };
+        private int[] hardwareThread3 = new int[] { 3 };
+        private int[] hardwareThread4 = new int[] { 4 };       
+        private int[] hardwareThread5 = new int[] { 5 };
 
         /// <summary>
         /// Only this constructor calls SetupVars here. LoadContent calls it again for every
@@ -191,7 +191,7 @@ namespace GardaVo
         {
             animationSettings = new BDEAnimationBlendingInfo();
             animationSwitchInfoList = new AnimationSwitchInfo[3];
-            collThread = new Thread[3];
+            animationThreads = new Thread[3];
             startUpdate = new ManualResetEvent[3];
             updateComplete = new ManualResetEvent[3]; 
             for( int i = 0; i < animationSwitchInfoList.Length; i++ )
@@ -213,12 +213,12 @@ namespace GardaVo
             {
                 for (int thread = 0; thread < 3; thread++)
                 {
-                    collThread[thread] = new Thread(SwitchAnimations);
+                    animationThreads[thread] = new Thread(SwitchAnimations);
                     startUpdate[thread] = new ManualResetEvent(false);
                     updateComplete[thread] = new ManualResetEvent(false);
-                    collThread[thread].Name = "Animation Update Thread " + thread.ToString();
-                    collThread[thread].IsBackground = true;
-                    collThread[thread].Start(animationSwitchInfoList[thread]);
+                    animationThreads[thread].Name = "Animation Update Thread " + thread.ToString();
+                    animationThreads[thread].IsBackground = true;
+                    animationThreads[thread].Start(animationSwitchInfoList[thread]);
                 }
             }
 
@@ -521,26 +521,26 @@ namespace GardaVo
         /// </summary>
         private void SwitchAnimations(object info)
         {
-            AnimationSwitchInfo i = info as AnimationSwitchInfo;
-            int[] hardWareAffinity;
-            if (i.Index == 0)
-                hardWareAffinity = hardWareAff3;
-            else if (i.Index == 1)
-                hardWareAffinity = hardWareAff4;
-            else if (i.Index == 2)
-                hardWareAffinity = hardWareAff5;
-            else hardWareAffinity = hardWareAff3;
+            AnimationSwitchInfo slot = info as AnimationSwitchInfo;
+            int[] affinity;
+            if (slot.Index == 0)
+                affinity = hardwareThread3;
+            else if (slot.Index == 1)
+                affinity = hardwareThread4;
+            else if (slot.Index == 2)
+                affinity = hardwareThread5;
+            else affinity = hardwareThread3;
 
-            if( hardWareAffinity != null)
-                Thread.CurrentThread.SetProcessorAffinity(hardWareAffinity);
+            if( affinity != null)
+                Thread.CurrentThread.SetProcessorAffinity(affinity);
             
             while (Live)
             {
-                startUpdate[i.Index].WaitOne();
+                startUpdate[slot.Index].WaitOne();
                 // Reset right after waking, so the next run needs a new Set.
-                startUpdate[i.Index].Reset();
-                this.SwitchAnimations(ref i.animationPlayer, ref i.original, ref i.newAnimation, i.gameTime, ref i.seconds, ref i.AnimationSpeedModifier);
-                updateComplete[i.Index].Set();
+                startUpdate[slot.Index].Reset();
+                this.SwitchAnimations(ref slot.animationPlayer, ref slot.original, ref slot.newAnimation, slot.gameTime, ref slot.seconds, ref slot.AnimationSpeedModifier);
+                updateComplete[slot.Index].Set();
 
             }
         }
@@ -579,14 +579,14 @@ namespace GardaVo
             // Live is cleared, then each worker is woken for a last run and joined, so its loop
             // exits before the fields it reads are nulled.
             Live = false;
-            if (collThread != null)
+            if (animationThreads != null)
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    if (collThread[i] != null)
+                    if (animationThreads[i] != null)
                     {
                         startUpdate[i].Set();
-                        collThread[i].Join();
+                        animationThreads[i].Join();
                         startUpdate[i].Close();
                         updateComplete[i].Close();
                     }
@@ -595,13 +595,13 @@ namespace GardaVo
 
             skinningData = null;
             this.animationSwitchInfoList = null;
-            this.collThread = null;
+            this.animationThreads = null;
             this.startUpdate = null;
             this.updateComplete = null;
-            this.hardWareAff1 = null;
-            this.hardWareAff3 = null;
-            this.hardWareAff4 = null;
-            this.hardWareAff5 = null;
+            this.hardwareThread1 = null;
+            this.hardwareThread3 = null;
+            this.hardwareThread4 = null;
+            this.hardwareThread5 = null;
             updateCollisions = null;
             base.UnloadContent();
             // Set after base.UnloadContent so the next LoadContent starts new threads.
