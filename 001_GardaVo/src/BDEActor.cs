@@ -306,14 +306,14 @@ namespace GardaVo
             if (rotMat.M21 > 0.998)
             { // special case m10 = sin(heading) * cos(attitude)
                 euler.X = (float)Math.Atan2(rotMat.M13, rotMat.M33);
-                euler.Y = (float)(Math.PI / 2.0);
+                euler.Y = MathHelper.PiOver2;
                 euler.Z = 0;
                 return euler;
             }
             if (rotMat.M21 < -0.998)
             { // special case m10 = sin(heading) * cos(attitude)
                 euler.X = (float)Math.Atan2(rotMat.M13, rotMat.M33);
-                euler.Y = (float)(-Math.PI / 2.0);
+                euler.Y = -MathHelper.PiOver2;
                 euler.Z = 0;
                 return euler;
             }
