@@ -358,9 +358,7 @@ namespace GardaVo
 
             Matrix rot = ConvertQuaternionToMatrix(transform.M12, transform.M22, transform.M32, transform.M42);
 
-            Matrix composeTransform = scale * rot * translation;
-
-            return composeTransform;
+            return scale * rot * translation;
         }
         /// <summary>
         /// Dividing by the squared length lets a non-unit quaternion still give a rotation. For
