@@ -277,7 +277,7 @@ namespace GardaVo
         /// </summary>
         public TimeSpan CurrentTime { get { return currentTimeValue; } }
 
-        #region Xyz
+        #region Transform Helpers
 
         /// <summary>
         /// Packs a transform into a matrix. Column 1 holds translation, column 2 holds the rotation
