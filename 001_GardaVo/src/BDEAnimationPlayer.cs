@@ -277,7 +277,7 @@ namespace GardaVo
         /// </summary>
         public TimeSpan CurrentTime { get { return currentTimeValue; } }
 
-        #region Xyz
+        #region Transform Helpers
 
         /// <summary>
         /// Packs a transform into a matrix. Column 1 holds translation, column 2 holds the rotation
@@ -358,9 +358,7 @@ namespace GardaVo
 
             Matrix rot = ConvertQuaternionToMatrix(transform.M12, transform.M22, transform.M32, transform.M42);
 
-            Matrix composeTransform = scale * rot * translation;
-
-            return composeTransform;
+            return scale * rot * translation;
         }
         /// <summary>
         /// Dividing by the squared length lets a non-unit quaternion still give a rotation. For
