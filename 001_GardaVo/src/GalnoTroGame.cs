@@ -217,7 +217,7 @@ namespace GardaVo
             height = GraphicsDeviceService.GraphicsDevice.Viewport.Height;
 
             // For example 1280 / 720 is about 1.778. A zero height would give infinity.
-            AspectRatio = (float)width / (float)height;
+            AspectRatio = (float)width / height;
 
             // A camera assigned before Initialize is kept.
             if (ActiveCamera == null)
