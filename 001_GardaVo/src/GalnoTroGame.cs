@@ -114,15 +114,15 @@ namespace GardaVo
         /// Creates a new instance of GalnoTroGame
         /// </summary>
         /// <param name="service">GraphicsDeviceManager implementation of IGraphicsDeviceService</param>
-        /// <param name="ContentManager">The content manager that must be used to load ALL assets.</param>
-        public GalnoTroGame(IGraphicsDeviceService service, ContentManager ContentManager)
+        /// <param name="contentManager">The content manager that must be used to load ALL assets.</param>
+        public GalnoTroGame(IGraphicsDeviceService service, ContentManager contentManager)
         {
             _graphicsDeviceService = service;
-            _contentManager = ContentManager;
+            _contentManager = contentManager;
 
             // Game.Content and the static ContentManager refer to the same manager, so assets load
             // through one cache.
-            this.Content = ContentManager;
+            this.Content = contentManager;
 
             Setup();
         }
