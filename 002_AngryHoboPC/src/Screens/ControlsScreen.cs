@@ -99,10 +99,10 @@ using System;
             // edge of that area.
             Rectangle xboxRec = new Rectangle(screenRec.Center.X - xboxControllerWidth/2, screenRec.Top, xboxControllerWidth, xboxControllerHeight);
 
-            Vector2 stringMiddle = font.MeasureString(pressB);
+            Vector2 stringSize = font.MeasureString(pressB);
             // Places the text's bottom edge on the safe area's bottom, so the measured height is
             // subtracted.
-            Vector2 stringPos = new Vector2(screenRec.Left, screenRec.Bottom - stringMiddle.Y);
+            Vector2 stringPos = new Vector2(screenRec.Left, screenRec.Bottom - stringSize.Y);
 
             batch.Begin();
 

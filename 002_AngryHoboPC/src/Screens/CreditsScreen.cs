@@ -89,33 +89,33 @@ namespace AngryHoboPC.Screens
             Viewport vp = ScreenManager.GraphicsDevice.Viewport;            
             // Holds the full viewport size, not its centre; every position below halves or divides
             // it. For a 1280x720 viewport, X / 2 is 640 and Y / 2 is 360.
-            Vector2 ScreenCenter = new Vector2((float)vp.Width, (float)vp.Height);
+            Vector2 ScreenSize = new Vector2((float)vp.Width, (float)vp.Height);
             Vector2 CrazyHoboSize = font.MeasureString(crazyHobo);
             // The title is drawn at scale 3, so its width on screen is 3 times the measured width.
             // Subtracting 3 * width / 2 from the midline centres it.
-            Vector2 CrazyHoboPos = new Vector2(ScreenCenter.X / 2 - 3*CrazyHoboSize.X / 2, ((ScreenCenter.Y / 4) - (CrazyHoboSize.Y * 2)));
+            Vector2 CrazyHoboPos = new Vector2(ScreenSize.X / 2 - 3*CrazyHoboSize.X / 2, ((ScreenSize.Y / 4) - (CrazyHoboSize.Y * 2)));
 
             Vector2 GalnoTroGamesSize = font.MeasureString(galnoTroGames);
-            Vector2 GalnoTroGamesPos = new Vector2(ScreenCenter.X / 2 - GalnoTroGamesSize.X, ((ScreenCenter.Y / 3) - GalnoTroGamesSize.Y / 2));
+            Vector2 GalnoTroGamesPos = new Vector2(ScreenSize.X / 2 - GalnoTroGamesSize.X, ((ScreenSize.Y / 3) - GalnoTroGamesSize.Y / 2));
 
             Vector2 EngineDeveloperSize = font.MeasureString(engineDeveloper);
             // Subtracting Y * -1 adds one line height, putting the name just below the vertical
             // middle. The roles below use -3 to sit two more lines further down.
-            Vector2 EngineDeveloperPos = new Vector2(ScreenCenter.X / 4 - 2*EngineDeveloperSize.X / 3, (ScreenCenter.Y / 2) - EngineDeveloperSize.Y * -1);
+            Vector2 EngineDeveloperPos = new Vector2(ScreenSize.X / 4 - 2*EngineDeveloperSize.X / 3, (ScreenSize.Y / 2) - EngineDeveloperSize.Y * -1);
 
             Vector2 EngineDeveloperRolesSize = font.MeasureString(engineDeveloperRoles);
-            Vector2 EngineDeveloperRolesPos = new Vector2(ScreenCenter.X / 4 - EngineDeveloperRolesSize.X / 2, (ScreenCenter.Y / 2) - EngineDeveloperRolesSize.Y*-3);
+            Vector2 EngineDeveloperRolesPos = new Vector2(ScreenSize.X / 4 - EngineDeveloperRolesSize.X / 2, (ScreenSize.Y / 2) - EngineDeveloperRolesSize.Y*-3);
 
             Vector2 GameplayDeveloperSize = font.MeasureString(gameplayDeveloper);
             // The gameplay credit mirrors the engine credit around the quarter line, centred at
             // three quarters of the width instead of one quarter.
-            Vector2 GameplayDeveloperPos = new Vector2(3 * ScreenCenter.X / 4 - 2*GameplayDeveloperSize.X / 3, (ScreenCenter.Y / 2) - GameplayDeveloperSize.Y * -1);
+            Vector2 GameplayDeveloperPos = new Vector2(3 * ScreenSize.X / 4 - 2*GameplayDeveloperSize.X / 3, (ScreenSize.Y / 2) - GameplayDeveloperSize.Y * -1);
 
             Vector2 GameplayDeveloperRolesSize = font.MeasureString(gameplayDeveloperRoles);
-            Vector2 GameplayDeveloperRolesPos = new Vector2(3 * ScreenCenter.X / 4 - GameplayDeveloperRolesSize.X / 2, (ScreenCenter.Y / 2) - GameplayDeveloperRolesSize.Y * -3);
+            Vector2 GameplayDeveloperRolesPos = new Vector2(3 * ScreenSize.X / 4 - GameplayDeveloperRolesSize.X / 2, (ScreenSize.Y / 2) - GameplayDeveloperRolesSize.Y * -3);
 
             Vector2 PressBSize = font.MeasureString(pressB);
-            Vector2 PressBPos = new Vector2(ScreenCenter.X / 5, (ScreenCenter.Y*4 / 5) - PressBSize.Y * -3);
+            Vector2 PressBPos = new Vector2(ScreenSize.X / 5, (ScreenSize.Y*4 / 5) - PressBSize.Y * -3);
 
             Color color = new Color(255, 255, 255, 255);
             color *= Alpha;

@@ -116,15 +116,15 @@ namespace AngryHoboPC.Screens
             GalnoTroGame.GraphicsDeviceService.GraphicsDevice.Clear(Color.Black);
 
             Viewport vp = ScreenManager.GraphicsDevice.Viewport;
-            Vector2 ScreenCenter = new Vector2((float)vp.Width, (float)vp.Height);
+            Vector2 ScreenSize = new Vector2((float)vp.Width, (float)vp.Height);
             Vector2 AngrySize = font.MeasureString("A");
-            Vector2 AngryPos = new Vector2(ScreenCenter.X / 2 - AngrySize.X, (ScreenCenter.Y / 2 - AngrySize.Y * 2));
+            Vector2 AngryPos = new Vector2(ScreenSize.X / 2 - AngrySize.X, (ScreenSize.Y / 2 - AngrySize.Y * 2));
                         
             Vector2 GalnoTroGamesSize = font.MeasureString("GalnoTro Games");
-            Vector2 GalnoTroGamesPos = new Vector2(ScreenCenter.X / 2 - GalnoTroGamesSize.X, ((ScreenCenter.Y / 2) - GalnoTroGamesSize.Y));
+            Vector2 GalnoTroGamesPos = new Vector2(ScreenSize.X / 2 - GalnoTroGamesSize.X, ((ScreenSize.Y / 2) - GalnoTroGamesSize.Y));
 
             Vector2 ProductionSize = font.MeasureString("Production");
-            Vector2 ProductionPos = new Vector2(ScreenCenter.X / 2 - ProductionSize.X / 2, (ScreenCenter.Y / 2) - ProductionSize.Y * -1);
+            Vector2 ProductionPos = new Vector2(ScreenSize.X / 2 - ProductionSize.X / 2, (ScreenSize.Y / 2) - ProductionSize.Y * -1);
 
             Color color = new Color(255, 255, 255, 255);
             // Multiplying a color scales every channel, so the white text fades toward black along

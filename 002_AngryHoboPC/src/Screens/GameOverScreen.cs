@@ -179,18 +179,18 @@ namespace AngryHoboPC.Screens
             Viewport viewport = ScreenManager.GraphicsDevice.Viewport;
             Vector2 mySize = new Vector2(viewport.Width, viewport.Height);
 
-            Vector2 FontOrigin = font.MeasureString(message1);
+            Vector2 TextSize = font.MeasureString(message1);
 
             // Subtracting the full measured width, rather than half, puts this line's right edge
             // at the screen centre.
-            Vector2 FontPos = new Vector2((mySize.X / 2) - FontOrigin.X, (mySize.Y / 2) - (FontOrigin.Y * 2));
+            Vector2 FontPos = new Vector2((mySize.X / 2) - TextSize.X, (mySize.Y / 2) - (TextSize.Y * 2));
 
-            Vector2 FontOrigin1 = font.MeasureString(message2);
+            Vector2 TextSize1 = font.MeasureString(message2);
 
-            Vector2 FontPos1 = new Vector2((mySize.X / 2) - FontOrigin1.X, (mySize.Y / 2) - (FontOrigin1.Y));
+            Vector2 FontPos1 = new Vector2((mySize.X / 2) - TextSize1.X, (mySize.Y / 2) - (TextSize1.Y));
 
-            Vector2 FontOrigin2 = font.MeasureString(message3);
-            Vector2 FontPos2 = new Vector2((mySize.X / 2) - (FontOrigin2.X / 2), (mySize.Y / 2) - (FontOrigin2.Y * -1));
+            Vector2 TextSize2 = font.MeasureString(message3);
+            Vector2 FontPos2 = new Vector2((mySize.X / 2) - (TextSize2.X / 2), (mySize.Y / 2) - (TextSize2.Y * -1));
 
 
             Color myColor = new Color(255, 255, 255, 255);

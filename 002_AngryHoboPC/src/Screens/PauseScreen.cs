@@ -128,9 +128,9 @@ namespace AngryHoboPC.Screens
                 Vector2 textSize2 = Font.MeasureString(reconnect);
                 // Reuses the width of the PAUSED text for the x offset, so both lines start at the
                 // same x.
-                Vector2 texturePosition2 = new Vector2((viewportSize.X / 2) - textSize.X,
+                Vector2 textPosition2 = new Vector2((viewportSize.X / 2) - textSize.X,
                 (viewportSize.Y / 2) - (textSize2.Y * 3));
-                batch.DrawString(Font, reconnect, texturePosition2, Color.Black);
+                batch.DrawString(Font, reconnect, textPosition2, Color.Black);
                 
             }
 
@@ -156,7 +156,7 @@ namespace AngryHoboPC.Screens
 
             // Entries are centred on a point 85% of the way across the screen. An entry 200 wide
             // on an 800-wide viewport starts at 680 - 100 = 580.
-            float transitionOffset = (float)viewport.Width * 0.85f;
+            float centerX = (float)viewport.Width * 0.85f;
 
             // Start at 60% of the screen height; each X value is generated per entry.
             Vector2 position = new Vector2(0f, viewport.Height * .6f);
@@ -168,7 +168,7 @@ namespace AngryHoboPC.Screens
                 // the list is drawn highest.
                 BDEMenuEntry menuEntry = menuEntries[i];
                 // each entry is to be centered horizontally
-                position.X = transitionOffset -
+                position.X = centerX -
                     menuEntry.GetWidth(this) / 2;
 
                 menuEntry.Position = position;

@@ -53,14 +53,14 @@ namespace AngryHoboPC.Screens
             SpriteBatch sp = ScreenManager.SpriteBatch;
 
             Viewport vp = ScreenManager.GraphicsDevice.Viewport;
-            Vector2 ScreenCenter = new Vector2((float)vp.Width, (float)vp.Height);
+            Vector2 ScreenSize = new Vector2((float)vp.Width, (float)vp.Height);
             
             sp.Begin();
 
             sp.Draw(background, backgroundRec, Color.White);
 
-            Vector2 start = font.MeasureString(pressStart);
-            Vector2 startPosition = new Vector2(ScreenCenter.X / 2 - start.X / 2, ScreenCenter.Y *.7f);            
+            Vector2 startSize = font.MeasureString(pressStart);
+            Vector2 startPosition = new Vector2(ScreenSize.X / 2 - startSize.X / 2, ScreenSize.Y *.7f);            
             sp.DrawString(font, pressStart, startPosition, Color.White);
 
             sp.End();
