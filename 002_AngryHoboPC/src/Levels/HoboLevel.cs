@@ -482,17 +482,17 @@ namespace AngryHoboPC.Levels
             {
                 for (int loopCols = 0; loopCols < LevelSize; loopCols++)
                 {
-                    bool choosingTile = false;
+                    bool tileFits = false;
                     
                     
-                    int temphelp = 0;
+                    int tileIndex = 0;
                     
                     // Retries without limit; if no tile in the list fits a cell, this never ends.
-                    while (choosingTile == false)
+                    while (tileFits == false)
                     {
-                        choosingTile = true; //Default
-                        temphelp = randomHelper.Next(tiles.Count);
-                        LevelTile tileProspect = tiles[temphelp];
+                        tileFits = true; //Default
+                        tileIndex = randomHelper.Next(tiles.Count);
+                        LevelTile tileProspect = tiles[tileIndex];
                         
                         /* Tile generation requirements:
                          * 
@@ -510,22 +510,22 @@ namespace AngryHoboPC.Levels
 
                         //Check for the tile above this one being open at the bottom
                         if (loopRows > 0 && level[loopRows - 1, loopCols].OpenBottom == true && tileProspect.OpenTop == false)
-                            choosingTile = false;
+                            tileFits = false;
                         //Check for the tile to the left being open to the right
                         if (loopCols > 0 && level[loopRows, loopCols - 1].OpenRight == true && tileProspect.OpenLeft == false)
-                            choosingTile = false;
+                            tileFits = false;
                         //Check for a tile on the right edge being closed on the right
                         if (loopCols == LevelSize - 1 && (tileProspect.OpenRight == true || tileProspect.ValidEdge == false))
-                            choosingTile = false;
+                            tileFits = false;
                         //Check for a tile on the bottom edge being closed at the bottom
                         if (loopRows == LevelSize - 1 && (tileProspect.OpenBottom == true || tileProspect.ValidEdge == false))
-                            choosingTile = false;
+                            tileFits = false;
                         //Check for a tile on the top edge being closed at the top
                         if (loopRows == 0 && (tileProspect.OpenTop == true || tileProspect.ValidEdge == false))
-                            choosingTile = false;
+                            tileFits = false;
                         //Check for a tile on the left edge being closed on the left
                         if (loopCols == 0 && (tileProspect.OpenLeft == true || tileProspect.ValidEdge == false))
-                            choosingTile = false;
+                            tileFits = false;
 
                         //check for corner tiles being valid at the corners
                         if (loopRows == 0)
@@ -533,7 +533,7 @@ namespace AngryHoboPC.Levels
                             if (loopCols == 0 || loopCols == LevelSize - 1)
                             {
                                 if (tileProspect.ValidCorner == false)
-                                    choosingTile = false;
+                                    tileFits = false;
                             }
                         }
 
@@ -542,7 +542,7 @@ namespace AngryHoboPC.Levels
                             if (loopCols == 0 || loopCols == LevelSize - 1)
                             {
                                 if (tileProspect.ValidCorner == false)
-                                    choosingTile = false;
+                                    tileFits = false;
                             }
                         }
 
@@ -550,7 +550,7 @@ namespace AngryHoboPC.Levels
 
                     // Stores the shared tile instance, so one tile type can fill several cells as
                     // the same object.
-                    level[loopRows, loopCols] = tiles[temphelp];
+                    level[loopRows, loopCols] = tiles[tileIndex];
                 }
             }
 
@@ -566,12 +566,12 @@ namespace AngryHoboPC.Levels
             //Go through all the squares and make sure they connect to each other
             //Do an A* like search making sure that you can get to every level with this layout
 
-            List<Vector2> items = new List<Vector2>();
+            List<Vector2> openList = new List<Vector2>();
             List<Vector2> closedList = new List<Vector2>();
 
             Vector2 current = new Vector2(0, 0);
 
-            items.Add(current);
+            openList.Add(current);
             Vector2 reference;
 
             // Caps the steps; with 9 cells a full flood takes 9 steps, so 20 never cuts a 3x3
@@ -579,10 +579,10 @@ namespace AngryHoboPC.Levels
             int max_count = 20;
             int count = 0;
 
-            while (items.Count > 0)
+            while (openList.Count > 0)
             {
                 closedList.Add(current);
-                items.Remove(current);
+                openList.Remove(current);
 
                 if (count >= max_count)
                     break;
@@ -590,61 +590,61 @@ namespace AngryHoboPC.Levels
                 // X indexes rows and Y indexes columns, to match level[row, col].
                 if (current.X >= 0 && current.X < level.GetLength(0) && current.Y >= 0 && current.Y < level.GetLength(1))
                 {
-                    LevelTile temp = level[(int)current.X, (int)current.Y];
+                    LevelTile currentTile = level[(int)current.X, (int)current.Y];
 
 
-                    if (temp.OpenLeft == true && current.Y > 0)
+                    if (currentTile.OpenLeft == true && current.Y > 0)
                     {
                         reference = new Vector2(current.X, current.Y - 1);
 
-                        LevelTile tempref = level[(int)current.X, (int)current.Y - 1];
+                        LevelTile neighbourTile = level[(int)current.X, (int)current.Y - 1];
 
-                        if (closedList.Contains(reference) == false && items.Contains(reference) == false &&
-                            tempref.OpenRight == true)
+                        if (closedList.Contains(reference) == false && openList.Contains(reference) == false &&
+                            neighbourTile.OpenRight == true)
                         {
-                            items.Add(reference);
+                            openList.Add(reference);
                         }
                     }
-                    if (temp.OpenRight == true && current.Y < level.GetLength(1) - 1)
+                    if (currentTile.OpenRight == true && current.Y < level.GetLength(1) - 1)
                     {
                         reference = new Vector2(current.X, current.Y + 1);
 
-                        LevelTile tempref = level[(int)current.X, (int)current.Y + 1];
+                        LevelTile neighbourTile = level[(int)current.X, (int)current.Y + 1];
 
-                        if (closedList.Contains(reference) == false && items.Contains(reference) == false &&
-                            tempref.OpenLeft == true)
+                        if (closedList.Contains(reference) == false && openList.Contains(reference) == false &&
+                            neighbourTile.OpenLeft == true)
                         {
-                            items.Add(reference);
+                            openList.Add(reference);
                         }
                     }
-                    if (temp.OpenTop == true && current.X > 0)
+                    if (currentTile.OpenTop == true && current.X > 0)
                     {
                         reference = new Vector2(current.X - 1, current.Y);
 
-                        LevelTile tempref = level[(int)current.X - 1, (int)current.Y];
+                        LevelTile neighbourTile = level[(int)current.X - 1, (int)current.Y];
 
-                        if (closedList.Contains(reference) == false && items.Contains(reference) == false &&
-                            tempref.OpenBottom == true)
+                        if (closedList.Contains(reference) == false && openList.Contains(reference) == false &&
+                            neighbourTile.OpenBottom == true)
                         {
-                            items.Add(reference);
+                            openList.Add(reference);
                         }
                     }
-                    if (temp.OpenBottom == true && current.X < level.GetLength(0) - 1)
+                    if (currentTile.OpenBottom == true && current.X < level.GetLength(0) - 1)
                     {
                         reference = new Vector2(current.X + 1, current.Y);
 
-                        LevelTile tempref = level[(int)current.X + 1, (int)current.Y];
+                        LevelTile neighbourTile = level[(int)current.X + 1, (int)current.Y];
 
-                        if (closedList.Contains(reference) == false && items.Contains(reference) == false &&
-                            tempref.OpenTop == true)
+                        if (closedList.Contains(reference) == false && openList.Contains(reference) == false &&
+                            neighbourTile.OpenTop == true)
                         {
-                            items.Add(reference);
+                            openList.Add(reference);
                         }
                     }
                 }
 
-                if (items.Count > 0)
-                    current = items[0];
+                if (openList.Count > 0)
+                    current = openList[0];
 
                 count++;
             }
@@ -849,24 +849,24 @@ namespace AngryHoboPC.Levels
             {
 
                 case AngryHoboPC.CommonClasses.Items.SanityDrink:
-                    foreach (AngryHoboPC.CommonClasses.Item bli in hoboJuice)
+                    foreach (AngryHoboPC.CommonClasses.Item item in hoboJuice)
                     {
-                        if (!bli.IsAlive)
+                        if (!item.IsAlive)
                         {
-                            bli.IsAlive = true;
-                            bli.Position = pos;
+                            item.IsAlive = true;
+                            item.Position = pos;
                             itemsOnGround++;
                             break;
                         }
                     }
                     break;
                 case AngryHoboPC.CommonClasses.Items.ShotgunAmmo:
-                    foreach (AngryHoboPC.CommonClasses.Item bli in shotgunAmmo)
+                    foreach (AngryHoboPC.CommonClasses.Item item in shotgunAmmo)
                     {
-                        if (!bli.IsAlive)
+                        if (!item.IsAlive)
                         {
-                            bli.IsAlive = true;
-                            bli.Position = pos;
+                            item.IsAlive = true;
+                            item.Position = pos;
                             itemsOnGround++;
                             break;
                         }
@@ -874,24 +874,24 @@ namespace AngryHoboPC.Levels
 
                     break;
                 case AngryHoboPC.CommonClasses.Items.MachineGunAmmo:
-                    foreach (AngryHoboPC.CommonClasses.Item bli in machinegunAmmo)
+                    foreach (AngryHoboPC.CommonClasses.Item item in machinegunAmmo)
                     {
-                        if (!bli.IsAlive)
+                        if (!item.IsAlive)
                         {
-                            bli.IsAlive = true;
-                            bli.Position = pos;
+                            item.IsAlive = true;
+                            item.Position = pos;
                             itemsOnGround++;
                             break;
                         }
                     }
                     break;
                 case AngryHoboPC.CommonClasses.Items.FlamethrowerAmmo:
-                    foreach (AngryHoboPC.CommonClasses.Item bli in flamethrowerAmmo)
+                    foreach (AngryHoboPC.CommonClasses.Item item in flamethrowerAmmo)
                     {
-                        if (!bli.IsAlive)
+                        if (!item.IsAlive)
                         {
-                            bli.IsAlive = true;
-                            bli.Position = pos;
+                            item.IsAlive = true;
+                            item.Position = pos;
                             itemsOnGround++;
                             break;
                         }
