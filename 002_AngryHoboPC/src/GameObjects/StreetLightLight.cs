@@ -11,7 +11,7 @@ namespace AngryHoboPC.GameObjects
     /// </summary>
     public class StreetLightLight : BDESpotLight
     {
-        private bool iisloaded;
+        private bool isLoaded;
         public StreetLightLight()
             : base(512)
         {
@@ -24,10 +24,10 @@ namespace AngryHoboPC.GameObjects
         }
         public override void LoadContent()
         {
-            if (!iisloaded)
+            if (!isLoaded)
             {
                 base.LoadContent();
-                iisloaded = true;
+                isLoaded = true;
             }
         }
         /// <summary>

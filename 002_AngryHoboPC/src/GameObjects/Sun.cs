@@ -11,7 +11,7 @@ namespace AngryHoboPC.GameObjects
     /// </summary>
     public class Sun : BDEDirectionalLight
     {
-        private bool iisloaded = false;
+        private bool isLoaded = false;
         public Sun()
             : base(2048)
         {
@@ -24,11 +24,11 @@ namespace AngryHoboPC.GameObjects
         {
             // The flag makes the base load run once even if LoadContent is called repeatedly.
             // UnloadContent is empty, so the content is kept.
-            if (!iisloaded)
+            if (!isLoaded)
             {
                 base.LoadContent();
             }
-            iisloaded = true;
+            isLoaded = true;
         }
 
         public override void UnloadContent() { }
