@@ -22,8 +22,7 @@ namespace AngryHoboPC.GameObjects
             rand = new Random(220);
 
             // Each channel is in 25..254, since the upper bound of Random.Next is exclusive.
-            Color c = new Color(rand.Next(25, 255), rand.Next(25, 255), rand.Next(25,255));
-            LightColor = c;
+            LightColor = new Color(rand.Next(25, 255), rand.Next(25, 255), rand.Next(25,255));
         }
     }
 }

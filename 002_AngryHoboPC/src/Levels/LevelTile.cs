@@ -213,12 +213,12 @@ namespace AngryHoboPC.Levels
                         ((AIPlayer)Result).SetLife(enemyMaxLife);
                         Result.IsAlive = true;
                         Result.Position = Item.Position + position;
-                        // The level must be a HoboLevel; otherwise temp is null and the counter
-                        // update throws. Each placed enemy raises the count and refreshes the "x
-                        // N" display string.
-                        GardaVo.BDELevel temp = (object)level as HoboLevel;
-                        ((HoboLevel)temp).EnemyCount++;
-                        ((HoboLevel)temp).EnemyCountString = "x " + ((HoboLevel)temp).EnemyCount.ToString();
+                        // The level must be a HoboLevel; otherwise hoboLevel is null and the
+                        // counter update throws. Each placed enemy raises the count and refreshes
+                        // the "x N" display string.
+                        HoboLevel hoboLevel = level as HoboLevel;
+                        hoboLevel.EnemyCount++;
+                        hoboLevel.EnemyCountString = "x " + hoboLevel.EnemyCount.ToString();
                         break;
                     #endregion
 
