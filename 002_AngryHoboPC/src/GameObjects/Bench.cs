@@ -20,7 +20,7 @@ namespace AngryHoboPC.GameObjects
             Scale = new Vector3(1.5f, 1.5f, 1.5f);
             Name = "Bench";
             CastsShadow = true;
-            InitialPitch = -1.5707964f;
+            InitialPitch = -MathHelper.PiOver2;
         }
 
     }
