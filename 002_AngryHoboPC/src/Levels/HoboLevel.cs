@@ -85,7 +85,7 @@ namespace AngryHoboPC.Levels
             //Assign the local variables to all of the parameters on the constructor.  Assign any defaults.
             this.playerOne = playerOne;
             
-            //Add AngryHoboPC.PlayerClasses.Player's to the game object.
+            //Add Player's to the game object.
 
             //Set up Player 1's controls and character.
             AddGameObject(playerOne);   
