@@ -146,7 +146,7 @@ namespace AngryHoboPC.PlayerClasses
             
             // Calculate the left and right justified text positions (in title safe area...the stuff that will be shown on a projector or CRT)
             Vector2 leftJustifiedPosition = TitleSafeArea + new Vector2(0, 0);
-            Vector2 rightJustifiedPosition = new Vector2(titleSafeArea.Left + (int)((float)titleSafeArea.Width * 0.1f) + FlameThrowerIcon.Width / 2, titleSafeArea.Top);
+            Vector2 rightJustifiedPosition = new Vector2(titleSafeArea.Left + (int)(titleSafeArea.Width * 0.1f) + FlameThrowerIcon.Width / 2, titleSafeArea.Top);
             
             Color textShadowColor = new Color(192, 192, 192) * TransitionAlpha;
             
@@ -191,7 +191,7 @@ namespace AngryHoboPC.PlayerClasses
             spriteBatch.Draw(sanityWrapper, sanityWrapperArea, new Rectangle(0, 0, sanityWrapper.Width, sanityWrapper.Height), new Color(255, 255, 255, 200));
 
 
-            int wrapperWidth = (int)((float)abilityWrapper.Width * ScreenSpaceRelationship);
+            int wrapperWidth = (int)(abilityWrapper.Width * ScreenSpaceRelationship);
             int leftwardAmount = (int)(sanityWrapperHeight * 0.69f);
             int abilityBarHeight = (int)(this.SanityBarHeight * 1.2f);
             int abilityLocation = titleSafeArea.Top + (int)(titleSafeArea.Height * 0.05);
@@ -200,13 +200,13 @@ namespace AngryHoboPC.PlayerClasses
             // BRING IN THE ABILITY
             int abilityBarWidth = 25 * titleSafeArea.Height / 60;
             // AbilityProgress is treated as a 0 to 1 fraction of the bar length.
-            int drawWidth = (int)((float)abilityBarWidth * player.AbilityProgress);
+            int drawWidth = (int)(abilityBarWidth * player.AbilityProgress);
             Rectangle abilityBoatRegion = new Rectangle(titleSafeArea.Left + leftwardAmount, abilityLocation + abilityHeight / 4, abilityBarWidth, abilityBarHeight);
             // 1.5707964 radians = 90 degrees
             spriteBatch.Draw(SanityBar, abilityBoatRegion, new Rectangle(0, 45, abilityBarWidth, abilityHeight), sanityBarBackgroundColor, 1.5707964f, fontOrigin, SpriteEffects.None, 0);
             // The fill is shifted down by the unfilled length, so after the quarter-turn rotation
             // it rises from the bottom of the background bar.
-            Rectangle abilityBarSize = new Rectangle(titleSafeArea.Left + leftwardAmount, abilityLocation + abilityHeight / 4 + abilityBarWidth - drawWidth, (int)((float)abilityBarWidth * ((float)drawWidth / (float)abilityBarWidth)), abilityBarHeight);
+            Rectangle abilityBarSize = new Rectangle(titleSafeArea.Left + leftwardAmount, abilityLocation + abilityHeight / 4 + abilityBarWidth - drawWidth, (int)(abilityBarWidth * ((float)drawWidth / abilityBarWidth)), abilityBarHeight);
             spriteBatch.Draw(SanityBar, abilityBarSize, new Rectangle(0, 45, drawWidth, abilityHeight), sanityBarCrazyColor, 1.5707964f, fontOrigin, SpriteEffects.None, 0);
             
             spriteBatch.Draw(abilityWrapper, new Rectangle(titleSafeArea.Left, abilityLocation, wrapperWidth, abilityHeight), new Color(255, 255, 255, 240));
@@ -222,7 +222,7 @@ namespace AngryHoboPC.PlayerClasses
 
 
             // Displays the equipped weapon icon.
-            Rectangle gunBoatRegion = new Rectangle((int)(titleSafeArea.Width + titleSafeArea.Left - (float)FlameThrowerIcon.Width * 0.6f - messageSize.X), titleSafeArea.Top, FlameThrowerIcon.Width / 2, FlameThrowerIcon.Height / 2);
+            Rectangle gunBoatRegion = new Rectangle((int)(titleSafeArea.Width + titleSafeArea.Left - FlameThrowerIcon.Width * 0.6f - messageSize.X), titleSafeArea.Top, FlameThrowerIcon.Width / 2, FlameThrowerIcon.Height / 2);
 
             // Any weapon id not listed, including the flamethrower, shows the flamethrower icon.
             switch (player.PlayerInventory.EquippedWeapon.ItemId)
@@ -243,14 +243,14 @@ namespace AngryHoboPC.PlayerClasses
             spriteBatch.Draw(weaponTexture, gunBoatRegion, Color.White);
 
             // Displays the ammo count left like bullets.
-            int bulletRenderX = (int)((float)titleSafeArea.Width * 0.95f) + titleSafeArea.Left;
+            int bulletRenderX = (int)(titleSafeArea.Width * 0.95f) + titleSafeArea.Left;
             int bulletRenderY = titleSafeArea.Top + gunBoatRegion.Height;
 
             // One icon per round in the magazine, each a quarter bullet width further left; other
             // weapons draw nothing.
             for (int i = 0; i < (player.PlayerInventory.EquippedWeapon.LeftInMagazine); i++)
             {
-                Rectangle bulletRegion = new Rectangle(bulletRenderX - (int)((float)Bullet.Width * 0.25f) * i, bulletRenderY, (int)((float)Bullet.Width * 0.5f), (int)((float)Bullet.Height * 0.5f));
+                Rectangle bulletRegion = new Rectangle(bulletRenderX - (int)(Bullet.Width * 0.25f) * i, bulletRenderY, (int)(Bullet.Width * 0.5f), (int)(Bullet.Height * 0.5f));
                 switch (player.PlayerInventory.EquippedWeapon.ItemId)
                 {
                     case (int)CommonClasses.Items.Shotgun:
@@ -267,7 +267,7 @@ namespace AngryHoboPC.PlayerClasses
 
             // Displays the player's current ability or power.
 
-            Rectangle abilityRegion = new Rectangle(titleSafeArea.Left + (int)((float)titleSafeArea.Width * 0.07f), titleSafeArea.Top, FlameThrowerIcon.Width / 2, FlameThrowerIcon.Height / 2);
+            Rectangle abilityRegion = new Rectangle(titleSafeArea.Left + (int)(titleSafeArea.Width * 0.07f), titleSafeArea.Top, FlameThrowerIcon.Width / 2, FlameThrowerIcon.Height / 2);
 
             switch (player.PlayerInventory.EquippedAbility.AbilityID)
             {

@@ -45,7 +45,7 @@ namespace AngryHoboPC.PlayerClasses
             {
                 // 0 at sanity 50 or above, rising to 1 at sanity 0; e.g. sanity 20 gives (50 - 20)
                 // / 50 = 0.6.
-                return (float)Math.Max((MaxSanity - 50) - _Sanity,0f )/ (float)(MaxSanity - 50);
+                return Math.Max((MaxSanity - 50) - _Sanity,0f )/ (float)(MaxSanity - 50);
             }
         }
         public float Saneness
@@ -54,7 +54,7 @@ namespace AngryHoboPC.PlayerClasses
             {
                 // 0 at sanity 50 or below, rising to 1 at 100; e.g. sanity 80 gives 30 / 50 = 0.6.
                 return 
-                    (float)Math.Max(_Sanity - 50, 0) / (float)(MaxSanity - 50);
+                    (float)Math.Max(_Sanity - 50, 0) / (MaxSanity - 50);
             }
         }
         public float AbilityProgress 
@@ -68,7 +68,7 @@ namespace AngryHoboPC.PlayerClasses
                 }
                 // Charge is scaled against MaxSanity, so 100 charge reads as 1.0, which is what
                 // the special attack requires.
-                return ((float)_AbilityProgress / (float)MaxSanity);
+                return ((float)_AbilityProgress / MaxSanity);
             } 
         }
         /// <summary>
