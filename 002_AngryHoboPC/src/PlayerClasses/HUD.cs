@@ -202,12 +202,12 @@ namespace AngryHoboPC.PlayerClasses
             // AbilityProgress is treated as a 0 to 1 fraction of the bar length.
             int drawWidth = (int)(abilityBarWidth * player.AbilityProgress);
             Rectangle abilityBoatRegion = new Rectangle(titleSafeArea.Left + leftwardAmount, abilityLocation + abilityHeight / 4, abilityBarWidth, abilityBarHeight);
-            // 1.5707964 radians = 90 degrees
-            spriteBatch.Draw(SanityBar, abilityBoatRegion, new Rectangle(0, 45, abilityBarWidth, abilityHeight), sanityBarBackgroundColor, 1.5707964f, fontOrigin, SpriteEffects.None, 0);
+            // PiOver2 radians = 90 degrees
+            spriteBatch.Draw(SanityBar, abilityBoatRegion, new Rectangle(0, 45, abilityBarWidth, abilityHeight), sanityBarBackgroundColor, MathHelper.PiOver2, fontOrigin, SpriteEffects.None, 0);
             // The fill is shifted down by the unfilled length, so after the quarter-turn rotation
             // it rises from the bottom of the background bar.
             Rectangle abilityBarSize = new Rectangle(titleSafeArea.Left + leftwardAmount, abilityLocation + abilityHeight / 4 + abilityBarWidth - drawWidth, (int)(abilityBarWidth * ((float)drawWidth / abilityBarWidth)), abilityBarHeight);
-            spriteBatch.Draw(SanityBar, abilityBarSize, new Rectangle(0, 45, drawWidth, abilityHeight), sanityBarCrazyColor, 1.5707964f, fontOrigin, SpriteEffects.None, 0);
+            spriteBatch.Draw(SanityBar, abilityBarSize, new Rectangle(0, 45, drawWidth, abilityHeight), sanityBarCrazyColor, MathHelper.PiOver2, fontOrigin, SpriteEffects.None, 0);
             
             spriteBatch.Draw(abilityWrapper, new Rectangle(titleSafeArea.Left, abilityLocation, wrapperWidth, abilityHeight), new Color(255, 255, 255, 240));
             

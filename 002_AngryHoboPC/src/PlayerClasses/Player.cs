@@ -257,7 +257,7 @@ namespace AngryHoboPC.PlayerClasses
                     }
 
                     // sets number of ammo.
-                    if (PlayerInventory.EquippedWeapon.ItemId == 2)
+                    if (PlayerInventory.EquippedWeapon.ItemId == (int)Items.Pistol)
                     {
                         this.AmmoCount = "x INF";
                     }
@@ -402,7 +402,7 @@ namespace AngryHoboPC.PlayerClasses
             this._Sanity -= DecreaseAmount;
             // Clamped at 0; reaching 0 ends the game, otherwise the camera shakes.
             if (_Sanity < MinSanity)
-                _Sanity = 0;
+                _Sanity = MinSanity;
 
             if (_Sanity <= 0)
             {
