@@ -201,9 +201,9 @@ namespace AngryHoboPC.PlayerClasses
             int abilityBarWidth = 25 * titleSafeArea.Height / 60;
             // AbilityProgress is treated as a 0 to 1 fraction of the bar length.
             int drawWidth = (int)(abilityBarWidth * player.AbilityProgress);
-            Rectangle abilityBoatRegion = new Rectangle(titleSafeArea.Left + leftwardAmount, abilityLocation + abilityHeight / 4, abilityBarWidth, abilityBarHeight);
+            Rectangle abilityBarBackground = new Rectangle(titleSafeArea.Left + leftwardAmount, abilityLocation + abilityHeight / 4, abilityBarWidth, abilityBarHeight);
             // PiOver2 radians = 90 degrees
-            spriteBatch.Draw(SanityBar, abilityBoatRegion, new Rectangle(0, 45, abilityBarWidth, abilityHeight), sanityBarBackgroundColor, MathHelper.PiOver2, fontOrigin, SpriteEffects.None, 0);
+            spriteBatch.Draw(SanityBar, abilityBarBackground, new Rectangle(0, 45, abilityBarWidth, abilityHeight), sanityBarBackgroundColor, MathHelper.PiOver2, fontOrigin, SpriteEffects.None, 0);
             // The fill is shifted down by the unfilled length, so after the quarter-turn rotation
             // it rises from the bottom of the background bar.
             Rectangle abilityBarSize = new Rectangle(titleSafeArea.Left + leftwardAmount, abilityLocation + abilityHeight / 4 + abilityBarWidth - drawWidth, (int)(abilityBarWidth * ((float)drawWidth / abilityBarWidth)), abilityBarHeight);
@@ -222,7 +222,7 @@ namespace AngryHoboPC.PlayerClasses
 
 
             // Displays the equipped weapon icon.
-            Rectangle gunBoatRegion = new Rectangle((int)(titleSafeArea.Width + titleSafeArea.Left - FlameThrowerIcon.Width * 0.6f - messageSize.X), titleSafeArea.Top, FlameThrowerIcon.Width / 2, FlameThrowerIcon.Height / 2);
+            Rectangle weaponIconRegion = new Rectangle((int)(titleSafeArea.Width + titleSafeArea.Left - FlameThrowerIcon.Width * 0.6f - messageSize.X), titleSafeArea.Top, FlameThrowerIcon.Width / 2, FlameThrowerIcon.Height / 2);
 
             // Any weapon id not listed, including the flamethrower, shows the flamethrower icon.
             switch (player.PlayerInventory.EquippedWeapon.ItemId)
@@ -240,11 +240,11 @@ namespace AngryHoboPC.PlayerClasses
                 weaponTexture = FlameThrowerIcon;
                 break;
             }
-            spriteBatch.Draw(weaponTexture, gunBoatRegion, Color.White);
+            spriteBatch.Draw(weaponTexture, weaponIconRegion, Color.White);
 
             // Displays the ammo count left like bullets.
             int bulletRenderX = (int)(titleSafeArea.Width * 0.95f) + titleSafeArea.Left;
-            int bulletRenderY = titleSafeArea.Top + gunBoatRegion.Height;
+            int bulletRenderY = titleSafeArea.Top + weaponIconRegion.Height;
 
             // One icon per round in the magazine, each a quarter bullet width further left; other
             // weapons draw nothing.
@@ -308,7 +308,7 @@ namespace AngryHoboPC.PlayerClasses
             Vector2 drinkMessageSize = font.MeasureString(player.DrinksCount) * 1.2f;
             // bulletRenderY already includes Top plus the icon height, so Top and the icon height
             // are counted twice here, putting the drinks counter below the bullet row.
-            int drinkCounterPositionHeight = titleSafeArea.Top + gunBoatRegion.Height + bulletRenderY;
+            int drinkCounterPositionHeight = titleSafeArea.Top + weaponIconRegion.Height + bulletRenderY;
             
             Vector2 drinkCounterPosition = new Vector2(titleSafeArea.Width - drinkMessageSize.X + titleSafeArea.Left, drinkCounterPositionHeight);
             spriteBatch.DrawString(font, player.DrinksCount, drinkCounterPosition, new Color(255, 0, 0, 100), 0f, fontOrigin, 1f, SpriteEffects.None, 0f);

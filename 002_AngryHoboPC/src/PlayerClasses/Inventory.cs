@@ -142,8 +142,8 @@ namespace AngryHoboPC.PlayerClasses
 
             // The pistol is always the first weapon, so adding it equips it through
             // AddInventoryWeaponToInventory.
-            InventoryItem pek = new InventoryItem((int)Items.Pistol, InventoryItemType.Weapon, pistol);
-            AddInventoryWeaponToInventory(pek);
+            InventoryItem pistolItem = new InventoryItem((int)Items.Pistol, InventoryItemType.Weapon, pistol);
+            AddInventoryWeaponToInventory(pistolItem);
 
 
             player.Level.AddParticle(hoboStank);
