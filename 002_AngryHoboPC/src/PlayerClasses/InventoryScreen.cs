@@ -32,7 +32,7 @@ namespace AngryHoboPC.PlayerClasses
         /// False while the item column has focus and true while the weapon column has. Draw places
         /// the highlight by this flag and HandleInput routes the up and down keys by it.
         /// </summary>
-        bool Weapons = false;
+        bool weaponsFocused = false;
 
         public int ItemSelected
             ;
@@ -90,7 +90,7 @@ namespace AngryHoboPC.PlayerClasses
 
             }
             
-            if (!Weapons)
+            if (!weaponsFocused)
             {
                 ItemSelected = player.PlayerInventory.SelectedItem;
                 // The highlight is 48 pixels tall, so index 2 lands 96 pixels below the column
@@ -118,7 +118,7 @@ namespace AngryHoboPC.PlayerClasses
 
             }
 
-            if(Weapons)
+            if(weaponsFocused)
             {
                 WeaponSelected = player.PlayerInventory.SelectedWeapon;
                 Rectangle displayArea2 = new Rectangle(x, y + InventorySelectedHeight * WeaponSelected, InventorySelectedWidth, InventorySelectedHeight);
@@ -154,7 +154,7 @@ namespace AngryHoboPC.PlayerClasses
             // holding the key does not repeat.
             if (keyboardState.IsKeyDown(Keys.NumPad8)  && !previousKeyBoardState.IsKeyDown(Keys.NumPad8))
             {
-                if (Weapons)
+                if (weaponsFocused)
                 {
                     playerInventory.DecrementCurrentlySelectedWeapon();
                 }
@@ -165,7 +165,7 @@ namespace AngryHoboPC.PlayerClasses
             }
             else if (keyboardState.IsKeyDown(Keys.NumPad2) && !previousKeyBoardState.IsKeyDown(Keys.NumPad2))
             {
-                if (Weapons)
+                if (weaponsFocused)
                 {
                     playerInventory.IncrementCurrentlySelectedWeapon(); 
                 }
@@ -180,20 +180,20 @@ namespace AngryHoboPC.PlayerClasses
             {
                 ScreenManager.RemoveScreen(this);
             }
-            // The two checks run in this order, so a frame that clears Weapons can also see
+            // The two checks run in this order, so a frame that clears weaponsFocused can also see
             // NumPad6. That only happens if both keys are newly pressed in the same frame.
-            if (Weapons)
+            if (weaponsFocused)
             {
                 if (keyboardState.IsKeyDown(Keys.NumPad4) && !previousKeyBoardState.IsKeyDown(Keys.NumPad4))
                 {
-                    Weapons = false;
+                    weaponsFocused = false;
                 }
             }
-            if (!(Weapons))
+            if (!(weaponsFocused))
             {
                 if (keyboardState.IsKeyDown(Keys.NumPad6) && !previousKeyBoardState.IsKeyDown(Keys.NumPad6))
                 {
-                    Weapons = true;
+                    weaponsFocused = true;
                 }
             }
             
