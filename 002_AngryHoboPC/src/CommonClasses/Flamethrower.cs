@@ -87,7 +87,7 @@ namespace AngryHoboPC.CommonClasses
             {
                 if (res.CollisionObject is AIPlayer)
                 {
-                    ((AIPlayer)res.CollisionObject).Damage((Weapon)this, gameTime);
+                    ((AIPlayer)res.CollisionObject).Damage(this, gameTime);
                 }
             }
         }

@@ -88,7 +88,7 @@ namespace AngryHoboPC.CommonClasses
            
             // After AbilityTime milliseconds (5000) the ability turns off and zeroes the emitter
             // settings.
-            if ((double)gameTime.TotalGameTime.TotalMilliseconds - (double)this.ActivatedTime.TotalMilliseconds > AbilityTime)
+            if (gameTime.TotalGameTime.TotalMilliseconds - this.ActivatedTime.TotalMilliseconds > AbilityTime)
             {
                 this.Activated = false;
 
@@ -109,7 +109,7 @@ namespace AngryHoboPC.CommonClasses
             }
 
             // Damage checks run at most once every AbilityTick ms.
-            if ((double)gameTime.TotalGameTime.TotalMilliseconds - (double)this.TickCounter.TotalMilliseconds < AbilityTick)
+            if (gameTime.TotalGameTime.TotalMilliseconds - this.TickCounter.TotalMilliseconds < AbilityTick)
                 return;
             this.TickCounter = gameTime.TotalGameTime;
 

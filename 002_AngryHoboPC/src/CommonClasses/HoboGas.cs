@@ -62,7 +62,7 @@ namespace AngryHoboPC.CommonClasses
             Settings.MaxVerticalVelocity = 35;
             Settings.EndVelocity = 0;
             Settings.EmitterVelocitySensitivity = 2;
-            Settings.EndVelocity = (float)5;
+            Settings.EndVelocity = 5f;
             Activated = true;         
             // Start time for the 5000 ms duration check in Update.
             ActivatedTime = gameTime.TotalGameTime;   

@@ -137,7 +137,7 @@ namespace AngryHoboPC.CommonClasses
                         {
                             if (closestCollision is AIPlayer)
                             {
-                                ((AIPlayer)closestCollision).Damage((Weapon)this, gameTime);
+                                ((AIPlayer)closestCollision).Damage(this, gameTime);
                                 // An enemy hit skips the dust effect.
                                 return;
                             }

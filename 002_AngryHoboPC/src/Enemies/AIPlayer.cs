@@ -445,7 +445,7 @@ namespace AngryHoboPC.Enemies
 
             health.Position = Position + (Vector3.Up * 15);
             // Bar width scales with life, e.g. 40 of 100 life gives 6 * 0.4 = 2.4.
-            health.Width = (6 * ((float)_Life / (float)MaxLife));
+            health.Width = (6 * ((float)_Life / MaxLife));
 
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
         }
