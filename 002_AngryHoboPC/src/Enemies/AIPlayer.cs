@@ -85,7 +85,7 @@ namespace AngryHoboPC.Enemies
             AdjustmentLimit = 50.0f;
 
             UseNormalMap = true;
-            InitialPitch = -1.5707964f;
+            InitialPitch = -MathHelper.PiOver2;
 
             health = new EnemyHealthBar();
 
