@@ -110,11 +110,9 @@ namespace AngryHoboPC.CommonClasses
                 // Damage comes from this ray, not from the visible bullet.
                 Ray ray = new Ray(Position, Vector3.Normalize(Orientation.Backward));
 
-                object ri = ray;
-
                 {
 
-                    if (Level.CheckForCollisions(BoundingType.RayStatic, ri, ref updateResults))
+                    if (Level.CheckForCollisions(BoundingType.RayStatic, ray, ref updateResults))
                     {
                         float minDepth = float.MaxValue;
 
