@@ -52,7 +52,7 @@ namespace AngryHoboPC.CommonClasses
         public override void LoadContent()
         {
             // The flame effect must be registered with the owner's level before the base load.
-            c.Level.AddParticle(flame);
+            owner.Level.AddParticle(flame);
             
 
             base.LoadContent();

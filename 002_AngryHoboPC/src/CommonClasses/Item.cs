@@ -18,18 +18,18 @@ namespace AngryHoboPC.CommonClasses
             get { return _ItemId; }
         }
 
-        protected PlayerClasses.Player c;
+        protected PlayerClasses.Player owner;
         public Item(int ItemID, string ItemName, BoundingType type, PlayerClasses.Player Player)
             : base(ItemName, type)
         {
             _ItemId = ItemID;
             AssetName = ItemName;
-            this.c = Player;
+            this.owner = Player;
             Corporeal = false;
         }
          
         /// <summary>
-        /// Without a player, c stays null, and subclasses must cope with that.
+        /// Without a player, owner stays null, and subclasses must cope with that.
         /// </summary>
         public Item(int ItemID, string ItemName, BoundingType type)
             : base( ItemName, type)

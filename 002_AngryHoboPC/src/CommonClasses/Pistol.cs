@@ -103,7 +103,7 @@ namespace AngryHoboPC.CommonClasses
             newP.Position = Position + Vector3.Transform((Vector3.Down + Vector3.Forward)*-2f, Orientation);
 
 
-            newP.PlayerBelongsTo = this.c;
+            newP.PlayerBelongsTo = this.owner;
             newP.ProjectileInitialOrientation = Orientation;
             newP.Yaw = Yaw;
 

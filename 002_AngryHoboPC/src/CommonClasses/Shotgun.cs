@@ -35,7 +35,7 @@ namespace AngryHoboPC.CommonClasses
 
         public override void LoadContent()
         {
-            c.Level.AddParticle(smoke);
+            owner.Level.AddParticle(smoke);
             base.LoadContent();
         }
 
