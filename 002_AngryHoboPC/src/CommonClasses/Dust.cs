@@ -87,13 +87,13 @@ namespace AngryHoboPC.CommonClasses
             foreach (DustInfo info in dustList.Values)
             {
                 var newPos = info.Position;
-                var newAngle = info.Direction;
+                var newDirection = info.Direction;
 
                 // Two particles per emitter per call, so a 30 ms burst gives only a handful of
                 // particles.
                 for (int x = 0; x < 2; x++)
                 {
-                    this.AddParticle(newPos, newAngle);
+                    this.AddParticle(newPos, newDirection);
                 }
 
                 if (gameTime.TotalGameTime.TotalMilliseconds > info.LastTime.TotalMilliseconds + Duration)

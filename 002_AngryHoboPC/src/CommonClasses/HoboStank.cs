@@ -75,13 +75,13 @@ namespace AngryHoboPC.CommonClasses
 
                     if (player.Level.CheckForCollisions(BDELevelObject.BoundingType.Sphere, sphere, ref hitResults))
                     {
-                        foreach (BDECollisionResult results in hitResults)
+                        foreach (BDECollisionResult result in hitResults)
                         {
                             // Only AIPlayer hits take damage, and every enemy inside the sphere is
                             // hit once per tick.
-                            if (results.CollisionObject is AIPlayer)
+                            if (result.CollisionObject is AIPlayer)
                             {
-                                (results.CollisionObject as AIPlayer).Damage(this, gameTime);
+                                (result.CollisionObject as AIPlayer).Damage(this, gameTime);
                             }
                         }
 

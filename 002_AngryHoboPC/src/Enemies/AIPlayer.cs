@@ -51,7 +51,7 @@ namespace AngryHoboPC.Enemies
         private Random random;
         private List<BDECollisionResult> colResults;
         private int levelNumber;
-        private Vector3 LastPostion;
+        private Vector3 LastPosition;
         private bool FoundPlayer = false;
         private int DodgeTime = 0;
         private System.TimeSpan attackTimer;
@@ -98,7 +98,7 @@ namespace AngryHoboPC.Enemies
         }
 
         private AngryHoboPC.PlayerClasses.Player player;
-        private double secondsSinceCheck;
+        private double lastCheckSeconds;
 
         /// <summary>
         /// Resets every field to its starting value so a reused instance begins fresh, with full
@@ -261,7 +261,7 @@ namespace AngryHoboPC.Enemies
                     break;
             }
 
-            LastPostion = this.Position;
+            LastPosition = this.Position;
 
             // Applied last so the slow factor scales whatever speed the state chose, e.g. 20
             // becomes 6.
@@ -393,9 +393,9 @@ namespace AngryHoboPC.Enemies
             if (!FoundPlayer)
             {
                 // Detection runs at most once per second because it casts a ray through the level.
-                if (gameTime.TotalGameTime.TotalSeconds > secondsSinceCheck + 1)
+                if (gameTime.TotalGameTime.TotalSeconds > lastCheckSeconds + 1)
                 {
-                    secondsSinceCheck = gameTime.TotalGameTime.TotalSeconds;
+                    lastCheckSeconds = gameTime.TotalGameTime.TotalSeconds;
                     Ray ray = new Ray(this.Position, player.Position - this.Position);
                     Level.CheckForCollisions(BDELevelObject.BoundingType.None, ray, ref colResults);
                     float distanceFromPlayer = (player.Position - this.Position).Length();
@@ -474,15 +474,15 @@ namespace AngryHoboPC.Enemies
 
         public void Damage(AngryHoboPC.CommonClasses.Weapon weap, GameTime gameTime)
         {
-            int num = -1;
+            int dodgeRoll = -1;
             if (weap.DodgePercent > 0)
             {
                 // DodgePercent becomes one chance in 100 / DodgePercent, e.g. 25 gives
-                // random.Next(4), a one in four chance of zero; num stays -1 when the percent is
+                // random.Next(4), a one in four chance of zero; dodgeRoll stays -1 when the percent is
                 // zero, so no dodge is possible.
-                num = random.Next(100 / weap.DodgePercent);
+                dodgeRoll = random.Next(100 / weap.DodgePercent);
             }
-            if (num == 0)
+            if (dodgeRoll == 0)
                 currentState = AIPlayerState.Dodge;
             else
             {
@@ -504,8 +504,8 @@ namespace AngryHoboPC.Enemies
         {
             // Unlike weapons, abilities always land; a one in six roll only changes the state to
             // Dodge.
-            int num = random.Next(6);
-            if (num == 0)
+            int dodgeRoll = random.Next(6);
+            if (dodgeRoll == 0)
                 currentState = AIPlayerState.Dodge;
             else
                 currentState = AIPlayerState.Attacked;
