@@ -100,7 +100,7 @@ namespace AngryHoboPC.CommonClasses
             newP.Position = Position + Vector3.Transform((Vector3.Down + Vector3.Forward) * -2f, Orientation);
 
 
-            newP.PlayerBelongsTo = this.c;
+            newP.PlayerBelongsTo = this.owner;
             newP.ProjectileInitialOrientation = Orientation;
             newP.Yaw = Yaw;
 
@@ -110,11 +110,9 @@ namespace AngryHoboPC.CommonClasses
                 // Damage comes from this ray, not from the visible bullet.
                 Ray ray = new Ray(Position, Vector3.Normalize(Orientation.Backward));
 
-                object ri = ray;
-
                 {
 
-                    if (Level.CheckForCollisions(BoundingType.Ray, ri, ref updateResults))
+                    if (Level.CheckForCollisions(BoundingType.Ray, ray, ref updateResults))
                     {
                         float minDepth = float.MaxValue;
 
@@ -134,7 +132,7 @@ namespace AngryHoboPC.CommonClasses
                         {
                             if (closestCollision is AIPlayer)
                             {
-                                ((AIPlayer)closestCollision).Damage((Weapon)this, gameTime);
+                                ((AIPlayer)closestCollision).Damage(this, gameTime);
                                 // An enemy hit skips the dust effect.
                                 return;
                             }
