@@ -36,10 +36,7 @@ namespace GardaVo
             if (levelNode == null || other.levelNode == null)
                 return false;
 
-            if (this.levelNode.Location == other.levelNode.Location)
-                return true;
-            else
-                return false;
+            return this.levelNode.Location == other.levelNode.Location;
         }
     }
 }

@@ -23,10 +23,10 @@ namespace GardaVo
 
         Vector3[] corners = new Vector3[8];
 
-        private int[] hardWareAff1 = new int[] { 1 };
-        private int[] hardWareAff3 = new int[] { 3 };
-        private int[] hardWareAff4 = new int[] { 4 };
-        private int[] hardWareAff5 = new int[] { 5 };
+        private int[] hardwareThread1 = new int[] { 1 };
+        private int[] hardwareThread3 = new int[] { 3 };
+        private int[] hardwareThread4 = new int[] { 4 };
+        private int[] hardwareThread5 = new int[] { 5 };
 
         // where the potential intersected objects for collision are stored
         private List<BDEPawn> culledDownPawnsClass;
@@ -482,20 +482,20 @@ namespace GardaVo
 
             if (set.Index == 0)
             { 
-                aff = hardWareAff3;
+                aff = hardwareThread3;
             }
             else if (set.Index == 1) 
             {
-                aff = hardWareAff4;
+                aff = hardwareThread4;
             }
             else if (set.Index == 2)
             {
-                aff = hardWareAff5;
+                aff = hardwareThread5;
             
             }
             else
             {
-                aff = hardWareAff3;
+                aff = hardwareThread3;
             }
 
 

@@ -325,7 +325,7 @@ namespace GardaVo
                     // behind the box's far side.
                     float? f = new float?();
                     ((Ray)BoundingObject).Intersects(ref containerBox, out f);
-                    Check = f != null ? true : false;
+                    Check = f != null;
                     break;
                 case BDELevelObject.BoundingType.Frustum:
                     ((BoundingFrustum)BoundingObject).Intersects(ref containerBox, out Check);
