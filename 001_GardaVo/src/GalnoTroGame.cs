@@ -163,9 +163,6 @@ namespace GardaVo
             newGraphicsManager.PreferredBackBufferWidth = 1280;
             newGraphicsManager.PreferredBackBufferHeight = 720;
 
-            newGraphicsManager.PreferredBackBufferWidth = 1280;
-            newGraphicsManager.PreferredBackBufferHeight = 720;
-
             Setup();
         }
 
@@ -191,7 +188,6 @@ namespace GardaVo
             Components.Add(FrameRate);
             Components.Add(GarbageCounter);
 
-            SuppressThreading = true;
             SuppressThreading = false;
 
         }

@@ -30,7 +30,7 @@ namespace AngryHoboPC.CommonClasses
             Settings.MaxHorizontalVelocity = 15;
             Settings.MinVerticalVelocity = 0;
             Settings.MaxVerticalVelocity = 0;
-            Settings.Gravity = new Vector3(0, -0, 0);
+            Settings.Gravity = new Vector3(0, 0, 0);
             Settings.EndVelocity = 10.75f;
             Settings.MinRotateSpeed = -1;
             Settings.MaxRotateSpeed = 1;

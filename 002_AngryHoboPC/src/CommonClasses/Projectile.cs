@@ -57,8 +57,6 @@ namespace AngryHoboPC.CommonClasses
             Vector3 pos = Position;
 
             updateResults.Clear();
-
-            updateResults.Clear();
             if (Level.CheckForCollisions(this, ref pos, ref updateResults))
             {
                 bool shouldDie = true;
