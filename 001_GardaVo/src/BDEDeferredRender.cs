@@ -1626,7 +1626,7 @@ namespace GardaVo
                 // same stuff
                 BDEPawn pawn = list[0];
 
-                Microsoft.Xna.Framework.Graphics.Model model = pawn.model;
+                Model model = pawn.model;
 
                 // Streams are unbound before SetData, since a vertex buffer cannot be written
                 // while it is bound to the device.

@@ -18,9 +18,9 @@ namespace GardaVo
         public const int SizeInBytes = 9 * sizeof(float);
 
         public Microsoft.Xna.Framework.Graphics.PackedVector.Short2 Corner;
-        public Microsoft.Xna.Framework.Vector3 Position;
-        public Microsoft.Xna.Framework.Vector3 Velocity;
-        public Microsoft.Xna.Framework.Color Random;
+        public Vector3 Position;
+        public Vector3 Velocity;
+        public Color Random;
         public float Time;
 
         /// <summary>

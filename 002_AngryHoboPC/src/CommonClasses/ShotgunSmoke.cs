@@ -60,7 +60,7 @@ namespace AngryHoboPC.CommonClasses
         /// Each call restarts the emission window from the current game time, so repeated shots
         /// extend it rather than stack.
         /// </summary>
-        public void Fire(Microsoft.Xna.Framework.GameTime gameTime)
+        public void Fire(GameTime gameTime)
         {
             lastTime = gameTime.TotalGameTime;
 
@@ -69,7 +69,7 @@ namespace AngryHoboPC.CommonClasses
 
         
 
-        public override void  CreateMoreParticles(Microsoft.Xna.Framework.GameTime gameTime)
+        public override void  CreateMoreParticles(GameTime gameTime)
         {
             if (fire)
             {

@@ -37,7 +37,7 @@ namespace AngryHoboPC.Enemies
         private Cue Noise = null;
         private AIPlayerState currentState;
         private EnemyHealthBar health;
-        private AngryHoboPC.CommonClasses.Blood blood;
+        private Blood blood;
         private enum AIPlayerState
         {
             Idle,
@@ -89,7 +89,7 @@ namespace AngryHoboPC.Enemies
 
             health = new EnemyHealthBar();
 
-            blood = new AngryHoboPC.CommonClasses.Blood(this);
+            blood = new Blood(this);
             
             random = new Random();
             colResults = new List<BDECollisionResult>(300);
@@ -97,7 +97,7 @@ namespace AngryHoboPC.Enemies
             Name = "Enemy" + (EnemyCount++);
         }
 
-        private AngryHoboPC.PlayerClasses.Player player;
+        private Player player;
         private double lastCheckSeconds;
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace AngryHoboPC.Enemies
 
             // This dereferences Hlevel without a null check, so loading requires the level to be a
             // HoboLevel even though the branch above allows for one that is not.
-            player = Hlevel.Player as AngryHoboPC.PlayerClasses.Player;
+            player = Hlevel.Player as Player;
 
             Level.AddLight(hurtLight);
 
@@ -472,7 +472,7 @@ namespace AngryHoboPC.Enemies
             }
         }
 
-        public void Damage(AngryHoboPC.CommonClasses.Weapon weap, GameTime gameTime)
+        public void Damage(Weapon weap, GameTime gameTime)
         {
             int dodgeRoll = -1;
             if (weap.DodgePercent > 0)
@@ -500,7 +500,7 @@ namespace AngryHoboPC.Enemies
             }
         }
 
-        public void Damage(AngryHoboPC.CommonClasses.Ability ability, GameTime gameTime)
+        public void Damage(Ability ability, GameTime gameTime)
         {
             // Unlike weapons, abilities always land; a one in six roll only changes the state to
             // Dodge.
@@ -583,20 +583,20 @@ namespace AngryHoboPC.Enemies
             }
         }
 
-        private void InflictDamage(AngryHoboPC.CommonClasses.Weapon weap, GameTime gameTime)
+        private void InflictDamage(Weapon weap, GameTime gameTime)
         {
-            switch ((AngryHoboPC.CommonClasses.Items)weap.ItemId)
+            switch ((Items)weap.ItemId)
             {
-                case AngryHoboPC.CommonClasses.Items.Shotgun:
+                case Items.Shotgun:
                     DecrementLife(75);
                     break;
-                case AngryHoboPC.CommonClasses.Items.Flamethrower:
+                case Items.Flamethrower:
                     DecrementLife(100);
                     break;
-                case AngryHoboPC.CommonClasses.Items.Pistol:
+                case Items.Pistol:
                     DecrementLife(20);
                     break;
-                case AngryHoboPC.CommonClasses.Items.MachineGun:
+                case Items.MachineGun:
                     DecrementLife(50);
                     break;
             }
@@ -607,7 +607,7 @@ namespace AngryHoboPC.Enemies
         /// The checks are not exclusive, so one ability can match more than one type; each hit
         /// fires blood even if it dealt no damage.
         /// </summary>
-        private void InflictAbilityDamage(AngryHoboPC.CommonClasses.Ability ability, GameTime gameTime)
+        private void InflictAbilityDamage(Ability ability, GameTime gameTime)
         {
             if (ability is HoboStank)
             {

@@ -24,7 +24,7 @@ namespace AngryHoboPC.GameObjects
         /// <summary>
         /// Hides the base Position; setting it via a BDEPawn reference skips the light update.
         /// </summary>
-        public new Microsoft.Xna.Framework.Vector3 Position
+        public new Vector3 Position
         {
             get
             {
@@ -34,7 +34,7 @@ namespace AngryHoboPC.GameObjects
             {
                 base.Position = value;
                 // The light sits 10 units along X and 30 up from the pole's position.
-                Light.LightPosition = value + new Microsoft.Xna.Framework.Vector3(10f, 30f, 0f);
+                Light.LightPosition = value + new Vector3(10f, 30f, 0f);
             }
         }
 
@@ -43,8 +43,8 @@ namespace AngryHoboPC.GameObjects
         {
             Light = Levels.LevelTile.GetLight();
 
-            Scale = new Microsoft.Xna.Framework.Vector3(0.02f, 0.02f, 0.02f);
-            InitialPositionalOffset = new Microsoft.Xna.Framework.Vector3(-13, -16, 0);
+            Scale = new Vector3(0.02f, 0.02f, 0.02f);
+            InitialPositionalOffset = new Vector3(-13, -16, 0);
 
             // Box is given in model space before Scale; it is 200 wide, 2000 tall and centred at X
             // -670.
@@ -63,7 +63,7 @@ namespace AngryHoboPC.GameObjects
             Name = "StreetLight";
         }
 
-        public override void Update(Microsoft.Xna.Framework.GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
+        public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);
         }

@@ -20,7 +20,7 @@ namespace AngryHoboPC.Levels
     public class HoboLevel : BDELevel
     {
 
-        AngryHoboPC.PlayerClasses.Player playerOne;
+        Player playerOne;
         public int LevelNumber;
 
         MainMenu mainMenu;
@@ -49,10 +49,10 @@ namespace AngryHoboPC.Levels
 
         Cue ItemPickup;
 
-        List<AngryHoboPC.CommonClasses.Item> machinegunAmmo;
-        List<AngryHoboPC.CommonClasses.Item> shotgunAmmo;
-        List<AngryHoboPC.CommonClasses.Item> flamethrowerAmmo;
-        List<AngryHoboPC.CommonClasses.Item> hoboJuice;
+        List<Item> machinegunAmmo;
+        List<Item> shotgunAmmo;
+        List<Item> flamethrowerAmmo;
+        List<Item> hoboJuice;
 
         public string EnemyCountString { get; set; }
 
@@ -66,7 +66,7 @@ namespace AngryHoboPC.Levels
 
         bool starting = true;
 
-        public HoboLevel(MainMenu mainMenu, AngryHoboPC.PlayerClasses.Player playerOne, int levelNumber)
+        public HoboLevel(MainMenu mainMenu, Player playerOne, int levelNumber)
             : base(playerOne)
         {
             // Fixed seed, so the random sun colour in scheme 3 repeats from run to run; the layout
@@ -198,22 +198,22 @@ namespace AngryHoboPC.Levels
         {
             base.LoadContent();
 
-            foreach (AngryHoboPC.CommonClasses.Item item in machinegunAmmo)
+            foreach (Item item in machinegunAmmo)
             {
                 AddGameObject(item);
             }
 
-            foreach (AngryHoboPC.CommonClasses.Item item in flamethrowerAmmo)
+            foreach (Item item in flamethrowerAmmo)
             {
                 AddGameObject(item);
             }
 
-            foreach (AngryHoboPC.CommonClasses.Item item in shotgunAmmo)
+            foreach (Item item in shotgunAmmo)
             {
                 AddGameObject(item);
             }
 
-            foreach (AngryHoboPC.CommonClasses.Item item in hoboJuice)
+            foreach (Item item in hoboJuice)
             {
                 AddGameObject(item);
             }
@@ -222,7 +222,7 @@ namespace AngryHoboPC.Levels
             // it does nothing if no gamer is signed in.
             foreach (SignedInGamer sig in Microsoft.Xna.Framework.GamerServices.Gamer.SignedInGamers)
             {
-                if (sig.PlayerIndex == AngryHoboPC.Screens.PressStartScreen.ControllingPlayerIndex)
+                if (sig.PlayerIndex == PressStartScreen.ControllingPlayerIndex)
                 {
                     sig.Presence.PresenceMode = GamerPresenceMode.Level;
                     sig.Presence.PresenceValue = LevelNumber;
@@ -234,22 +234,22 @@ namespace AngryHoboPC.Levels
         public override void UnloadContent()
         {
 
-            foreach (AngryHoboPC.CommonClasses.Item item in machinegunAmmo)
+            foreach (Item item in machinegunAmmo)
             {
                 RemoveGameObject(item);
             }
 
-            foreach (AngryHoboPC.CommonClasses.Item item in flamethrowerAmmo)
+            foreach (Item item in flamethrowerAmmo)
             {
                 RemoveGameObject(item);
             }
 
-            foreach (AngryHoboPC.CommonClasses.Item item in shotgunAmmo)
+            foreach (Item item in shotgunAmmo)
             {
                 RemoveGameObject(item);
             }
 
-            foreach (AngryHoboPC.CommonClasses.Item item in hoboJuice)
+            foreach (Item item in hoboJuice)
             {
                 RemoveGameObject(item);
             }
@@ -297,24 +297,24 @@ namespace AngryHoboPC.Levels
                 {
 
                     case 2:
-                        GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(true, (int)AngryHoboPC.CommonClasses.Items.Shotgun), null);
-                        playerOne.PlayerInventory.AddWeaponToInventory((int)AngryHoboPC.CommonClasses.Items.Shotgun);
+                        GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(true, (int)Items.Shotgun), null);
+                        playerOne.PlayerInventory.AddWeaponToInventory((int)Items.Shotgun);
                         break;
                     case 3:
                         GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(false, (int)Abilities.Gas), null);
                         playerOne.PlayerInventory.GrantPlayerAbility(Abilities.Gas);
                         break;
                     case 4:
-                        GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(true, (int)AngryHoboPC.CommonClasses.Items.Flamethrower), null);
-                        playerOne.PlayerInventory.AddWeaponToInventory((int)AngryHoboPC.CommonClasses.Items.Flamethrower);
+                        GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(true, (int)Items.Flamethrower), null);
+                        playerOne.PlayerInventory.AddWeaponToInventory((int)Items.Flamethrower);
                         break;
                     case 5:
                         GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(false, (int)Abilities.Stank), null);
                         playerOne.PlayerInventory.GrantPlayerAbility(Abilities.Stank);
                         break;
                     case 6:
-                        GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(true, (int)AngryHoboPC.CommonClasses.Items.MachineGun), null);
-                        playerOne.PlayerInventory.AddWeaponToInventory((int)AngryHoboPC.CommonClasses.Items.MachineGun);
+                        GalnoTroGame.ScreenManager.AddScreen(new NewItemScreen(true, (int)Items.MachineGun), null);
+                        playerOne.PlayerInventory.AddWeaponToInventory((int)Items.MachineGun);
                         break;
                     default:
                         break;
@@ -331,11 +331,11 @@ namespace AngryHoboPC.Levels
             if (frameCount++ > 100)
             {
                 removeItems.Clear();
-                foreach (AngryHoboPC.CommonClasses.Item item in machinegunAmmo)
+                foreach (Item item in machinegunAmmo)
                 {
                     if (item.IsAlive && Vector3.Distance(playerOne.Position, item.Position) <= PickupDistance)
                     {
-                        playerOne.PlayerInventory.AddAmmoToWeapon(AngryHoboPC.CommonClasses.Items.MachineGun, 40);
+                        playerOne.PlayerInventory.AddAmmoToWeapon(Items.MachineGun, 40);
                         item.IsAlive = false;
                         // Parks the item back at the origin so it matches the idle state it was
                         // given in the pool.
@@ -345,11 +345,11 @@ namespace AngryHoboPC.Levels
                     }
                 }
 
-                foreach (AngryHoboPC.CommonClasses.Item item in shotgunAmmo)
+                foreach (Item item in shotgunAmmo)
                 {
                     if (item.IsAlive && Vector3.Distance(playerOne.Position, item.Position) <= PickupDistance)
                     {
-                        playerOne.PlayerInventory.AddAmmoToWeapon(AngryHoboPC.CommonClasses.Items.Shotgun, 7);
+                        playerOne.PlayerInventory.AddAmmoToWeapon(Items.Shotgun, 7);
                         item.IsAlive = false;
                         item.Position = Vector3.Zero;
                         itemsOnGround--;
@@ -357,11 +357,11 @@ namespace AngryHoboPC.Levels
                     }
                 }
 
-                foreach (AngryHoboPC.CommonClasses.Item item in flamethrowerAmmo)
+                foreach (Item item in flamethrowerAmmo)
                 {
                     if (item.IsAlive && Vector3.Distance(playerOne.Position, item.Position) <= PickupDistance)
                     {
-                        playerOne.PlayerInventory.AddAmmoToWeapon(AngryHoboPC.CommonClasses.Items.Flamethrower, 50);
+                        playerOne.PlayerInventory.AddAmmoToWeapon(Items.Flamethrower, 50);
                         item.IsAlive = false;
                         item.Position = Vector3.Zero;
                         itemsOnGround--;
@@ -369,7 +369,7 @@ namespace AngryHoboPC.Levels
                     }
                 }
 
-                foreach (AngryHoboPC.CommonClasses.Item item in hoboJuice)
+                foreach (Item item in hoboJuice)
                 {
                     if (item.IsAlive && Vector3.Distance(playerOne.Position, item.Position) <= PickupDistance)
                     {
@@ -409,57 +409,57 @@ namespace AngryHoboPC.Levels
             switch (dropType)
             {
                 case 0:
-                    if (playerOne.PlayerInventory.InventoryContainsWeapon(AngryHoboPC.CommonClasses.Items.MachineGun))
+                    if (playerOne.PlayerInventory.InventoryContainsWeapon(Items.MachineGun))
                     {
                         //Add Machinegun ammo
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.MachineGunAmmo, location);
+                        ActivateDrop(Items.MachineGunAmmo, location);
                     }
-                    else if (playerOne.PlayerInventory.InventoryContainsWeapon(AngryHoboPC.CommonClasses.Items.Flamethrower) && rand.Next(2) == 0)
+                    else if (playerOne.PlayerInventory.InventoryContainsWeapon(Items.Flamethrower) && rand.Next(2) == 0)
                     {
                         //Add flamethrower ammo
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.FlamethrowerAmmo, location);
+                        ActivateDrop(Items.FlamethrowerAmmo, location);
                     }
-                    else if (playerOne.PlayerInventory.InventoryContainsWeapon(AngryHoboPC.CommonClasses.Items.Shotgun))
+                    else if (playerOne.PlayerInventory.InventoryContainsWeapon(Items.Shotgun))
                     {
                         //Add Shotgun ammo
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.ShotgunAmmo, location);
+                        ActivateDrop(Items.ShotgunAmmo, location);
                     }
                     else if (rand.Next(2) == 0)
                     {
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.SanityDrink, location);
+                        ActivateDrop(Items.SanityDrink, location);
                     }
                     break;
                 case 1:
-                    if (playerOne.PlayerInventory.InventoryContainsWeapon(AngryHoboPC.CommonClasses.Items.Flamethrower))
+                    if (playerOne.PlayerInventory.InventoryContainsWeapon(Items.Flamethrower))
                     {
                         //Add flamethrower ammo
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.FlamethrowerAmmo, location);
+                        ActivateDrop(Items.FlamethrowerAmmo, location);
                     }
-                    else if (playerOne.PlayerInventory.InventoryContainsWeapon(AngryHoboPC.CommonClasses.Items.Shotgun))
+                    else if (playerOne.PlayerInventory.InventoryContainsWeapon(Items.Shotgun))
                     {
                         //Add Shotgun ammo
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.ShotgunAmmo, location);
+                        ActivateDrop(Items.ShotgunAmmo, location);
                     }
                     else if (rand.Next(2) == 0)
                     {
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.SanityDrink, location);
+                        ActivateDrop(Items.SanityDrink, location);
                     }
                     break;
                 case 2:
-                    if (playerOne.PlayerInventory.InventoryContainsWeapon(AngryHoboPC.CommonClasses.Items.Shotgun))
+                    if (playerOne.PlayerInventory.InventoryContainsWeapon(Items.Shotgun))
                     {
                         //Add Shotgun ammo
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.ShotgunAmmo, location);
+                        ActivateDrop(Items.ShotgunAmmo, location);
                     }
                     else if (rand.Next(2) == 0)
                     {
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.SanityDrink, location);
+                        ActivateDrop(Items.SanityDrink, location);
                     }
                     break;
                 case 3:
                     if (rand.Next(2) == 0)
                     {
-                        ActivateDrop(AngryHoboPC.CommonClasses.Items.SanityDrink, location);
+                        ActivateDrop(Items.SanityDrink, location);
                     }
                     break;
 
@@ -813,25 +813,25 @@ namespace AngryHoboPC.Levels
 
             for (int x = 0; x < MaxItemsOnGround; x++)
             {
-                Item it = new Item((int)AngryHoboPC.CommonClasses.Items.MachineGun, "pistoldrop", BDELevelObject.BoundingType.AxisAlignedBox);
+                Item it = new Item((int)Items.MachineGun, "pistoldrop", BDELevelObject.BoundingType.AxisAlignedBox);
                 it.IsAlive = false;
                 it.Scale = new Vector3(.5f, .5f, .5f);
                 it.Position = Vector3.Zero;
                 machinegunAmmo.Add(it);
 
-                Item it1 = new Item((int)AngryHoboPC.CommonClasses.Items.Shotgun, "shotgundrop", BDELevelObject.BoundingType.AxisAlignedBox);
+                Item it1 = new Item((int)Items.Shotgun, "shotgundrop", BDELevelObject.BoundingType.AxisAlignedBox);
                 it1.IsAlive = false;
                 it1.Scale = new Vector3(.2f, .2f, .2f);
                 it1.Position = Vector3.Zero;
                 shotgunAmmo.Add(it1);
 
-                Item it2 = new Item((int)AngryHoboPC.CommonClasses.Items.Flamethrower, "flamedrop", BDELevelObject.BoundingType.AxisAlignedBox);
+                Item it2 = new Item((int)Items.Flamethrower, "flamedrop", BDELevelObject.BoundingType.AxisAlignedBox);
                 it2.IsAlive = false;
                 it2.Scale = new Vector3(.2f, .2f, .2f);
                 it2.Position = Vector3.Zero;
                 flamethrowerAmmo.Add(it2);
 
-                Item it3 = new Item((int)AngryHoboPC.CommonClasses.Items.SanityDrink, "sanityjuice", BDELevelObject.BoundingType.AxisAlignedBox);
+                Item it3 = new Item((int)Items.SanityDrink, "sanityjuice", BDELevelObject.BoundingType.AxisAlignedBox);
                 it3.IsAlive = false;
                 it3.Scale = new Vector3(.5f, .5f, .5f);
                 it3.Position = Vector3.Zero;
@@ -843,13 +843,13 @@ namespace AngryHoboPC.Levels
         /// Brings up the first idle item of the type asked for. If all are live it adds nothing and
         /// the count stays the same.
         /// </summary>
-        private void ActivateDrop(AngryHoboPC.CommonClasses.Items type, Vector3 pos)
+        private void ActivateDrop(Items type, Vector3 pos)
         {
             switch (type)
             {
 
-                case AngryHoboPC.CommonClasses.Items.SanityDrink:
-                    foreach (AngryHoboPC.CommonClasses.Item item in hoboJuice)
+                case Items.SanityDrink:
+                    foreach (Item item in hoboJuice)
                     {
                         if (!item.IsAlive)
                         {
@@ -860,8 +860,8 @@ namespace AngryHoboPC.Levels
                         }
                     }
                     break;
-                case AngryHoboPC.CommonClasses.Items.ShotgunAmmo:
-                    foreach (AngryHoboPC.CommonClasses.Item item in shotgunAmmo)
+                case Items.ShotgunAmmo:
+                    foreach (Item item in shotgunAmmo)
                     {
                         if (!item.IsAlive)
                         {
@@ -873,8 +873,8 @@ namespace AngryHoboPC.Levels
                     }
 
                     break;
-                case AngryHoboPC.CommonClasses.Items.MachineGunAmmo:
-                    foreach (AngryHoboPC.CommonClasses.Item item in machinegunAmmo)
+                case Items.MachineGunAmmo:
+                    foreach (Item item in machinegunAmmo)
                     {
                         if (!item.IsAlive)
                         {
@@ -885,8 +885,8 @@ namespace AngryHoboPC.Levels
                         }
                     }
                     break;
-                case AngryHoboPC.CommonClasses.Items.FlamethrowerAmmo:
-                    foreach (AngryHoboPC.CommonClasses.Item item in flamethrowerAmmo)
+                case Items.FlamethrowerAmmo:
+                    foreach (Item item in flamethrowerAmmo)
                     {
                         if (!item.IsAlive)
                         {

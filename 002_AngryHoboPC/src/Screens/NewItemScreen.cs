@@ -81,13 +81,13 @@ namespace AngryHoboPC.Screens
             {
                 switch (ID)
                 {
-                    case (int)AngryHoboPC.CommonClasses.Abilities.Breath:
+                    case (int)Abilities.Breath:
                         ItemTexture = GalnoTroGame.ContentManager.Load<Texture2D>("BreathIcon");
                         break;
-                    case (int)AngryHoboPC.CommonClasses.Abilities.Gas:
+                    case (int)Abilities.Gas:
                         ItemTexture = GalnoTroGame.ContentManager.Load<Texture2D>("GasIcon");
                         break;
-                    case (int)AngryHoboPC.CommonClasses.Abilities.Stank:
+                    case (int)Abilities.Stank:
                         ItemTexture = GalnoTroGame.ContentManager.Load<Texture2D>("StankIcon");
                         break;
                     default:
