@@ -135,15 +135,15 @@ namespace AngryHoboPC.Enemies
             Level.AddBillboard(health);
             Level.AddParticle(blood);
 
-            HoboLevel Hlevel = Level as HoboLevel;
-            if (Hlevel != null)
-                levelNumber = Hlevel.LevelNumber;
+            HoboLevel hoboLevel = Level as HoboLevel;
+            if (hoboLevel != null)
+                levelNumber = hoboLevel.LevelNumber;
             else
                 levelNumber = 1;
 
-            // This dereferences Hlevel without a null check, so loading requires the level to be a
+            // This dereferences hoboLevel without a null check, so loading requires the level to be a
             // HoboLevel even though the branch above allows for one that is not.
-            player = Hlevel.Player as Player;
+            player = hoboLevel.Player as Player;
 
             Level.AddLight(hurtLight);
 
@@ -555,9 +555,9 @@ namespace AngryHoboPC.Enemies
                 Dying = true;
                 player.PlayerScore += 20;
                 DropStuff();
-                HoboLevel Hlevel = Level as HoboLevel;
-                Hlevel.EnemyCount--;
-                Hlevel.EnemyCountString = "x " + Hlevel.EnemyCount;
+                HoboLevel hoboLevel = Level as HoboLevel;
+                hoboLevel.EnemyCount--;
+                hoboLevel.EnemyCountString = "x " + hoboLevel.EnemyCount;
             }
         }
 
@@ -574,12 +574,12 @@ namespace AngryHoboPC.Enemies
             // at height 5.
             if (random.Next(5) == 1)
             {
-                HoboLevel Hlevel = Level as HoboLevel;
-                if (Hlevel == null) return;
+                HoboLevel hoboLevel = Level as HoboLevel;
+                if (hoboLevel == null) return;
 
                 DropPosition = Position;
                 DropPosition.Y = 5;
-                Hlevel.AddItemDrop(DropPosition);
+                hoboLevel.AddItemDrop(DropPosition);
             }
         }
 

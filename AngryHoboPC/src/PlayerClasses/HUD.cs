@@ -24,7 +24,7 @@ namespace AngryHoboPC.PlayerClasses
         Texture2D FlameThrowerIcon;
         Texture2D PistolIcon;
         Texture2D ShotgunIcon;
-        Texture2D MachingunIcon;
+        Texture2D MachineGunIcon;
         Texture2D HoboStankIcon;
         Texture2D HoboBreathIcon;
         Texture2D HoboGasIcon;
@@ -99,7 +99,7 @@ namespace AngryHoboPC.PlayerClasses
             FlameThrowerIcon = GalnoTroGame.ContentManager.Load<Texture2D>("FlameIcon");
             PistolIcon = GalnoTroGame.ContentManager.Load<Texture2D>("PistolIcon");
             ShotgunIcon = GalnoTroGame.ContentManager.Load<Texture2D>("ShotgunIcon");
-            MachingunIcon = GalnoTroGame.ContentManager.Load<Texture2D>("TommyGunIcon");
+            MachineGunIcon = GalnoTroGame.ContentManager.Load<Texture2D>("TommyGunIcon");
             HoboStankIcon = GalnoTroGame.ContentManager.Load<Texture2D>("StankIcon");
             HoboBreathIcon = GalnoTroGame.ContentManager.Load<Texture2D>("BreathIcon");
             HoboGasIcon = GalnoTroGame.ContentManager.Load<Texture2D>("GasIcon");
@@ -234,7 +234,7 @@ namespace AngryHoboPC.PlayerClasses
                 weaponTexture = PistolIcon;
                 break;
                 case (int)CommonClasses.Items.MachineGun:
-                weaponTexture = MachingunIcon;
+                weaponTexture = MachineGunIcon;
                 break;
                 default:
                 weaponTexture = FlameThrowerIcon;
